@@ -1,0 +1,72 @@
+#pragma warning disable 1591
+
+namespace Soul_Grinder___Ouya {
+    [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Xamarin.Android.Build.Tasks", "1.0.0.0")]
+    public class Resource {
+        static Resource() {
+            global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+        }
+        
+        public static void UpdateIdValues() {
+        }
+        
+        public class Attribute {
+            
+            static Attribute() {
+                global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+            }
+            
+            private Attribute() {
+            }
+        }
+        
+        public class Drawable {
+            
+            // aapt resource value: 0x7f020000
+            public const int Icon = 2130837504;
+            
+            // aapt resource value: 0x7f020001
+            public const int ouya_icon = 2130837505;
+            
+            // aapt resource value: 0x7f020002
+            public const int Splash = 2130837506;
+            
+            static Drawable() {
+                global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+            }
+            
+            private Drawable() {
+            }
+        }
+        
+        public class String {
+            
+            // aapt resource value: 0x7f030001
+            public const int ApplicationName = 2130903041;
+            
+            // aapt resource value: 0x7f030000
+            public const int Hello = 2130903040;
+            
+            static String() {
+                global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+            }
+            
+            private String() {
+            }
+        }
+        
+        public class Style {
+            
+            // aapt resource value: 0x7f040000
+            public const int Theme_Splash = 2130968576;
+            
+            static Style() {
+                global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+            }
+            
+            private Style() {
+            }
+        }
+    }
+}
+#pragma warning restore 1591
