@@ -204,7 +204,7 @@ namespace Engine.Lists
                 m_objects.Remove(obj);
 
                 //remove from actors list
-                if(obj.BasicType != GameObject.BasicTypes.GO)
+                if(obj.BasicType != GameObject.BasicTypes.Object)
                     m_actors.Remove((Actor)obj);
             }
             m_to_remove.Clear();
@@ -216,7 +216,7 @@ namespace Engine.Lists
                 m_objects.Add(obj);
 
                 //add to actors list
-                if (obj.BasicType != GameObject.BasicTypes.GO)
+                if (obj.BasicType != GameObject.BasicTypes.Object)
                     m_actors.Add((Actor)obj);
             }
             m_to_add.Clear();

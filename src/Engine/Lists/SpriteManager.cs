@@ -5,7 +5,6 @@ using Engine.Graphics;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using System.Xml.Linq;
-using Android.Content.Res;
 
 namespace Engine.Lists
 {
@@ -47,10 +46,9 @@ namespace Engine.Lists
                 SpriteManager.AddSheet(Name, texture);                
             }
             List<String> output = new List<string>();
-            AssetManager mgr = Microsoft.Xna.Framework.Game.Activity.Assets;
             // The XML is read every call even when the texture was cached, so calling twice for
             // the same sheet adds duplicate keys and Dictionary.Add throws.
-            XDocument doc = XDocument.Load(mgr.Open(asset_name));
+            XDocument doc = XDocument.Load(Microsoft.Xna.Framework.TitleContainer.OpenStream(asset_name));
             XElement sheet = doc.Element("TextureAtlas");
             foreach (XElement elem in sheet.Elements("animation"))
             {
@@ -76,8 +74,7 @@ namespace Engine.Lists
 
             SpriteManager.RemoveSheet(Name);
 
-            AssetManager mgr = Microsoft.Xna.Framework.Game.Activity.Assets;
-            XDocument doc = XDocument.Load(mgr.Open(asset_name));
+            XDocument doc = XDocument.Load(Microsoft.Xna.Framework.TitleContainer.OpenStream(asset_name));
             XElement sheet = doc.Element("TextureAtlas");
             foreach (XElement elem in sheet.Elements("animation"))
             {

@@ -228,7 +228,7 @@ namespace Engine.Objects
                 HitBox.Update();
 
             //disable <self> if out of bounds...
-            if(Positioning == PositioningTypes.Relative)
+            if(Positioning == ObjectPositioning.Relative)
             {
                 // Only one edge is tested per step. The left check runs whenever X direction is
                 // zero or negative, so the vertical checks run only for actors moving right.

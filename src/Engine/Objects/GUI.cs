@@ -219,7 +219,7 @@ namespace Engine.Objects
                         Vector2 btn_pos = button.Location;
                         float width = button.m_button_width;
                         float height = button.m_button_height;
-                        if( button.CurrentAnimation.Positioning == Animation.AnimationPositioning.Centered )
+                        if( button.CurrentAnimation.Positioning == Animation.AnimationPositioning.Center )
                         {
                             btn_pos.X -= ( width / 2 );
                             btn_pos.Y -= ( height / 2 );
@@ -293,7 +293,7 @@ namespace Engine.Objects
         /// </summary>
         protected bool LoadFromStream( string LevelDataUri )
         {
-            XDocument   doc     = XDocument.Load( Game.Activity.Assets.Open( LevelDataUri ) );
+            XDocument   doc     = XDocument.Load( TitleContainer.OpenStream( LevelDataUri ) );
 
             LoadProperties( doc );
             // Direct children of gui are loaded first, then the elements and background sections.
@@ -850,7 +850,7 @@ namespace Engine.Objects
                 get {
                         // Width and height are unscaled. With Centered positioning the rectangle
                         // is shifted by half its size so that the position becomes its centre.
-                        if( CurrentAnimation.Positioning == Animation.AnimationPositioning.Centered )
+                        if( CurrentAnimation.Positioning == Animation.AnimationPositioning.Center )
                             return m_rect = new Rectangle( (int) m_game_pos.X - (int)( m_button_width / 2 ),
                                                            (int) m_game_pos.Y - (int)( m_button_height / 2 ),
                                                            (int) m_button_width,

@@ -154,7 +154,7 @@ namespace Engine.Objects
         protected bool LoadFromStream( string LevelDataUri )
         {
             // data source    
-            XDocument xLevelData = XDocument.Load( Microsoft.Xna.Framework.Game.Activity.Assets.Open( LevelDataUri ) );
+            XDocument xLevelData = XDocument.Load( TitleContainer.OpenStream( LevelDataUri ) );
 
             XElement xLevel = xLevelData.Element( "level" );
             XElement xActors = xLevel.Element( "actors" );

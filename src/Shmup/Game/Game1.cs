@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
@@ -97,11 +96,6 @@ namespace Shmup.Game
         {
             // Unloading first keeps a second call from adding fonts, sheets and sounds twice.
             UnloadContent();
-
-            // A new device manager is created and its device built here, before any content is
-            // registered.
-            graphics = new GraphicsDeviceManager(this);
-            graphics.CreateDevice();
 
             FontManager.New("BitLow", "BitLow");
             SpriteManager.LoadSheet("Constants", "Constants");

@@ -6,7 +6,7 @@ using System.Xml.Linq;
 using Engine;
 using Engine.Input;
 using Engine.Objects;
-using Engine.IO;
+using Shmup.Game.Objects;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Media;
 
@@ -58,7 +58,7 @@ namespace Shmup.Game
         protected bool LoadFromStream(string WorldDataUri)
         {
             // The file is read from the Android app assets through the running activity.
-            XDocument doc = XDocument.Load(Microsoft.Xna.Framework.Game.Activity.Assets.Open(WorldDataUri));
+            XDocument doc = XDocument.Load(TitleContainer.OpenStream(WorldDataUri));
 
             m_song = null;
 

@@ -9,20 +9,13 @@ using Microsoft.Xna.Framework.Graphics;
 using Engine.Graphics;
 using Engine.Physics;
 using Engine.Utilities;
-using Engine.Utilities.Alarms;
-using Engine.Cameras;
-using Engine.Core;
-using Engine.Graphics.Parallax;
-using Engine.Graphics.Gui;
+using static Engine.Utilities.Alarms;
+using static Engine.Core;
 using Engine.Lists;
 
-using Shmup.Game.Actors.Environment;
 using Shmup.Game.Actors.Enemies;
-using Shmup.Game.Actors.Props;
 using Engine.Objects;
 using Engine.Input;
-using Engine.ParticleSystem;
-using Engine.Graphics.Effects;
 
 using BoundingBox = Engine.Objects.BoundingBox;
 
@@ -888,7 +881,7 @@ namespace Shmup.Game.Actors
         public override void Draw(SpriteBatch Sprites , GameTime gameTime)
         {
             // do the bob if the game is not paused
-            if (!Core.Pause)
+            if (!Engine.Core.Pause)
             {
                 // Bob resets to 0 and reverses direction once it passes the max, so it swings
                 // between 0 and about ±max.
@@ -925,7 +918,7 @@ namespace Shmup.Game.Actors
             base.Draw(Sprites , gameTime);
 
             // unbob it
-            if ( !Core.Pause )
+            if ( !Engine.Core.Pause )
             {
                 if (m_is_flying_in)
                     m_game_pos.X -= (m_curr_player_bob * 3);

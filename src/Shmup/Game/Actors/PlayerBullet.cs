@@ -5,18 +5,14 @@ using Engine.Physics;
 using Engine.Objects;
 using Engine.Input;
 using Engine.Lists;
-using Engine.Core;
+using static Engine.Core;
 using Engine.Utilities;
-using Engine.ParticleSystem;
-using Engine.Graphics.Gui;
-using Engine.Utilities.Alarms;
-using Engine.Graphics.Effects;
+using static Engine.Utilities.Alarms;
 
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Graphics;
 
-using Shmup.Engine;
 
 using BoundingBox = Engine.Objects.BoundingBox;
 

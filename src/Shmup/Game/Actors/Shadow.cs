@@ -1,4 +1,5 @@
 using Engine.Objects;
+using BoundingBox = Engine.Objects.BoundingBox;
 using Engine.Lists;
 using Microsoft.Xna.Framework;
 using Engine.Graphics;
@@ -87,7 +88,7 @@ namespace Shmup.Game.Actors
             base.Step(gameTime);
         }
 
-        public override void HandleCollision(Physics.Collision Collision)
+        public override void HandleCollision(Engine.Physics.Collision Collision)
         {
             if (Collision.Subject.BasicType == BasicTypes.Surface)
             {

@@ -1,5 +1,6 @@
 using System;
 using Engine.Objects;
+using BoundingBox = Engine.Objects.BoundingBox;
 using Engine.Lists;
 using Microsoft.Xna.Framework;
 using Engine.Graphics;
@@ -68,7 +69,7 @@ namespace Shmup.Game.Actors
             base.Step(gameTime);
         }
 
-        public override void HandleCollision(Physics.Collision Collision)
+        public override void HandleCollision(Engine.Physics.Collision Collision)
         {
             if (Collision.Subject.Name == "obj_Player")
             {

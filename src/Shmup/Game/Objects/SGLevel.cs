@@ -5,16 +5,13 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Media;
 using Engine.Physics;
 using Engine.Lists;
-using Engine.Controllers;
 using Engine.Objects;
 using Engine.Graphics;
 using Shmup.Game.Actors;
 using Shmup.Game.Actors.Enemies;
 using System.Xml.Linq;
-using Engine.Maths;
 using Microsoft.Xna.Framework.Audio;
 using Engine.Input;
-using Engine.Audio;
 
 namespace Shmup.Game.Objects
 {

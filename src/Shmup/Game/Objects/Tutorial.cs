@@ -1,10 +1,6 @@
 using Engine;
-using Engine.Audio;
 using Engine.Graphics;
-using Engine.Graphics.Containers;
 using Engine.Objects;
-using Engine.Behaviours;
-using Engine.GFX;
 using Microsoft.Xna.Framework;
 namespace Shmup.Game.Objects
 {

@@ -6,8 +6,6 @@ using Engine.Physics;
 using Engine.Objects;
 using Engine.Graphics;
 using Shmup.Game.Objects;
-using Shmup.Game.Objects.Live;
-using Shmup.Game.Objects.Live.Enemies;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;

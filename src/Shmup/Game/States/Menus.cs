@@ -1,6 +1,6 @@
 using System;
 
-using Engine.Core;
+using static Engine.Core;
 using Engine.Graphics;
 using Engine.Input;
 using Engine.Lists;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Engine.Objects;
 using Engine.Lists;
-using Engine.Helpers;
 using Engine.Graphics;
 using Microsoft.Xna.Framework.Audio;
 using System.Xml.Linq;
@@ -763,7 +762,7 @@ namespace Shmup.Game.States
         public void LoadMaskData()
         {
             // Mask data comes from the Android asset bundle, not the content pipeline.
-            XDocument doc = XDocument.Load(Microsoft.Xna.Framework.Game.Activity.Assets.Open("Content/Data/Masks.xml"));
+            XDocument doc = XDocument.Load(TitleContainer.OpenStream("Content/Data/Masks.xml"));
             var all_masks = doc.Element("masks").Elements();
             foreach (XElement curElement in all_masks)
             {

@@ -5,9 +5,10 @@ using Microsoft.Xna.Framework.Graphics;
 using Engine.Graphics;
 using Engine.Lists;
 using Engine.Objects;
+using BoundingBox = Engine.Objects.BoundingBox;
 using Engine.Physics;
 using Engine.Utilities;
-using Engine.Utilities.Alarms;
+using static Engine.Utilities.Alarms;
 
 namespace Shmup.Game.Actors.Enemies
 {

@@ -2,18 +2,16 @@ using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using Microsoft.Xna.Framework.Net;
-using Microsoft.Xna.Framework.Storage;
-using Engine.Core;
+using static Engine.Core;
 using Engine.Utilities;
 using Engine.Graphics;
 using Engine.Lists;
-using Engine.Utilities.Alarms;
+using static Engine.Utilities.Alarms;
 using Engine.Physics;
 using Engine.Objects;
+using BoundingBox = Engine.Objects.BoundingBox;
 using Shmup.Game;
 using Shmup.Game.Actors;
 using Shmup.Game.Actors.Enemies;
@@ -62,7 +60,7 @@ namespace Shmup.Game.Actors.Enemies
             m_explosion_size = 0.7f;
             
             // Hurt alarm of 200 ms; while it runs the bat flashes.
-            m_hurt_alarm = Alarm.New("Bat_Hurt_" + sm_bat_count, 0, 0, 200, false);
+            m_hurt_alarm = Alarms.New("Bat_Hurt_" + sm_bat_count, 0, 0, 200, false);
 
             m_screech = SoundManager.Get("sfx_Bat_Screech");
 

@@ -3,12 +3,12 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Engine.Utilities;
-using Engine.Core;
+using static Engine.Core;
 using Engine.Graphics;
 using Engine.Lists;
 using Engine.Physics;
 using Engine.Objects;
-using Engine.Core.Scrolls;
+using BoundingBox = Engine.Objects.BoundingBox;
 using Shmup.Game;
 using Shmup.Game.Actors;
 

@@ -3,10 +3,11 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Graphics;
 using Engine.Objects;
+using BoundingBox = Engine.Objects.BoundingBox;
 using Engine.Lists;
 using Engine.Graphics;
 using Engine.Physics;
-using Engine.Utilities.Alarms;
+using static Engine.Utilities.Alarms;
 using Engine.Utilities;
 
 namespace Shmup.Game.Actors.Enemies

@@ -1,6 +1,7 @@
 using System;
 using Microsoft.Xna.Framework;
 using Engine.Objects;
+using BoundingBox = Engine.Objects.BoundingBox;
 using Engine.Physics;
 
 namespace Shmup.Game.Actors.Enemies
@@ -168,7 +169,7 @@ namespace Shmup.Game.Actors.Enemies
 			CurrentAnimation.Visible = false;
 
 			// Crushers cannot be killed, so they are taken out of the enemy total.
-			Engine.Lists.ScoreKeeper.MaxEnemies--;
+			ScoreKeeper.MaxEnemies--;
 
 			// Blocks are placed now, so they are in position before the first Step.
 			UpdateBlocks();

@@ -1,8 +1,9 @@
 using System;
 using Microsoft.Xna.Framework;
 using Engine.Objects;
+using BoundingBox = Engine.Objects.BoundingBox;
 using Microsoft.Xna.Framework.Graphics;
-using Engine.Utilities.Alarms;
+using static Engine.Utilities.Alarms;
 using Engine.Lists;
 using Engine.Graphics;
 using Microsoft.Xna.Framework.Audio;
@@ -50,7 +51,7 @@ namespace Shmup.Game.Actors.Enemies
             m_explosion_size = 0.7f;
 
             // The counter keeps each alarm and child object name unique per gunner.
-            m_hurt_alarm = Alarms.New("Gunner_Hurt_" + sm_gunner_count, 0, 0, 200, false);
+            m_hurt_alarm = Engine.Utilities.Alarms.New("Gunner_Hurt_" + sm_gunner_count, 0, 0, 200, false);
 
             m_points = 6000;
 

@@ -1,11 +1,12 @@
 using System;
 using Microsoft.Xna.Framework;
 using Engine.Objects;
+using BoundingBox = Engine.Objects.BoundingBox;
 using Engine.Lists;
 using Engine.Graphics;
 using Microsoft.Xna.Framework.Audio;
 using Engine.Physics;
-using Engine.Utilities.Alarms;
+using static Engine.Utilities.Alarms;
 using Engine.Utilities;
 
 namespace Shmup.Game.Actors.Enemies

@@ -2,11 +2,12 @@ using System;
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Engine.Objects;
+using BoundingBox = Engine.Objects.BoundingBox;
 using Microsoft.Xna.Framework.Graphics;
 using Engine.Lists;
 using Engine.Graphics;
 using Microsoft.Xna.Framework.Audio;
-using Engine.Utilities.Alarms;
+using static Engine.Utilities.Alarms;
 using Engine.Physics;
 
 namespace Shmup.Game.Actors.Enemies
@@ -41,7 +42,7 @@ namespace Shmup.Game.Actors.Enemies
             m_cargo.CurrentAnimation.Visible = false;
             m_children.Add(m_cargo);
 
-            m_hurt_alarm = Alarms.New("Hanger_Hurt_" + sm_hanger_count, 0, 0, 600, false);
+            m_hurt_alarm = Engine.Utilities.Alarms.New("Hanger_Hurt_" + sm_hanger_count, 0, 0, 600, false);
             sm_hanger_count++;
 
             CurrentAnimation.SetSprite(SpriteManager.Get("spr_Hanger"));

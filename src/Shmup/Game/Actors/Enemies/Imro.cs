@@ -5,12 +5,12 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Audio;
 
 using Engine.Objects;
+using BoundingBox = Engine.Objects.BoundingBox;
 using Engine.Lists;
 using Engine.Physics;
 using Engine.Graphics;
 using Engine.Utilities;
 
-using Shmup.Game.Lists;
 using Shmup.Game.Objects;
 
 #endregion

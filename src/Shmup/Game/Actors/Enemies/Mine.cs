@@ -5,6 +5,7 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Audio;
 
 using Engine.Objects;
+using BoundingBox = Engine.Objects.BoundingBox;
 using Engine.Lists;
 using Engine.Physics;
 using Engine.Graphics;

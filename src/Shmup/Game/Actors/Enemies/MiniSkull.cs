@@ -3,6 +3,7 @@ using System;
 using Engine.Graphics;
 using Engine.Lists;
 using Engine.Objects;
+using BoundingBox = Engine.Objects.BoundingBox;
 using Engine.Utilities;
 using Engine.Physics;
 
@@ -251,7 +252,7 @@ namespace Shmup.Game.Actors.Enemies
                 SpriteManager.Get("spr_Skull_Turn"),
                 SpriteManager.Get("spr_Skull")
             };
-            CurrentAnimation.SetSequence(_seq);
+            CurrentAnimation.SetSequence(_seq, null);
             // Speed goes back to 7, which drops the scroll-speed bonus a right-facing skull was
             // given.
             m_speed.X = 7;

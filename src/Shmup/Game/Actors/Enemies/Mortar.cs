@@ -1,8 +1,9 @@
 using Engine;
 using Engine.Physics;
 using Engine.Objects;
+using BoundingBox = Engine.Objects.BoundingBox;
 using Engine.Utilities;
-using Engine.Utilities.Alarms;
+using static Engine.Utilities.Alarms;
 using Engine.Lists;
 using Engine.Graphics;
 using Microsoft.Xna.Framework;

@@ -1,7 +1,7 @@
 using Engine.Graphics;
-using Engine.Graphics.Drawing;
 using Engine.Lists;
 using Engine.Objects;
+using BoundingBox = Engine.Objects.BoundingBox;
 using Engine.Physics;
 using Engine.Utilities;
 using Microsoft.Xna.Framework;

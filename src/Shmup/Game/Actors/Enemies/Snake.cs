@@ -3,6 +3,7 @@ using System;
 using Engine.Graphics;
 using Engine.Lists;
 using Engine.Objects;
+using BoundingBox = Engine.Objects.BoundingBox;
 using Engine.Utilities;
 using Engine.Physics;
 

@@ -12,12 +12,8 @@ using Microsoft.Xna.Framework.Media;
 using Engine;
 using Engine.Lists;
 using Engine.Objects;
-using Engine.Particles;
 using Engine.Utilities;
 using Engine.Graphics;
-using Engine.Scripting;
-using Engine.States;
-using Engine.Text;
 using Shmup.Game;
 using Shmup.Game.States;
 #endregion

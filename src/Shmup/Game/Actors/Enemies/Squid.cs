@@ -1,12 +1,12 @@
 using Engine.Graphics;
 using Engine.Lists;
 using Engine.Objects;
+using BoundingBox = Engine.Objects.BoundingBox;
 using Engine.Physics;
 using Engine.Utilities;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Graphics;
-using Shmup.Game.Background;
 using Shmup.Game.Objects;
 using System;
 

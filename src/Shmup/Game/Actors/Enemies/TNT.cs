@@ -1,15 +1,12 @@
 using System.Collections.Generic;
 using Engine;
 using Engine.Graphics;
-using Engine.Controllers;
 using Engine.Lists;
 using Engine.Utilities;
 using Engine.Objects;
-using Engine.Collections;
-using Engine.Utilities.Alarms;
+using BoundingBox = Engine.Objects.BoundingBox;
+using static Engine.Utilities.Alarms;
 using Engine.Physics;
-using Engine.Structs;
-using Engine.Timing;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Graphics;

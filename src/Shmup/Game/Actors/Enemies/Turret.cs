@@ -1,5 +1,4 @@
 using Engine.Graphics;
-using Engine.Graphics.Drawing;
 using Engine.Lists;
 using Engine.Objects;
 using Engine.Physics;

@@ -2,6 +2,7 @@ using System.Linq;
 
 namespace Shmup.Game.Actors.Enemies {
   using Engine.Objects;
+  using BoundingBox = Engine.Objects.BoundingBox;
   using Engine.Graphics;
   using Engine.Lists;
   using Engine.Physics;

@@ -1,6 +1,7 @@
 using Engine.Graphics;
 using Engine.Lists;
 using Engine.Objects;
+using BoundingBox = Engine.Objects.BoundingBox;
 using Engine.Utilities;
 using Engine.Physics;
 
