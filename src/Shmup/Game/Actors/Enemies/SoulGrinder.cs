@@ -697,15 +697,14 @@ namespace Shmup.Game.Actors.Enemies
 
                         SoundManager.Play(m_explosion);
 
-                        // Subtracting -60 makes the lower bound X+60, the same as the upper bound,
-                        // so these explosions land on the hand's X and Y.
-                        x = RandomNumber.GetFloat(m_hands[0].X - -60, m_hands[0].X + 60);
-                        y = RandomNumber.GetFloat(m_hands[0].Y - -60, m_hands[0].Y + 60);
+                        // These explosions land within 60 of each hand's X and Y.
+                        x = RandomNumber.GetFloat(m_hands[0].X - 60, m_hands[0].X + 60);
+                        y = RandomNumber.GetFloat(m_hands[0].Y - 60, m_hands[0].Y + 60);
 
                         EffectsHandler.Create(x, y, RandomNumber.GetFloat(0.4f, 0.8f), EffectsHandler.EffectType.Explosion);
 
-                        x = RandomNumber.GetFloat(m_hands[1].X - -60, m_hands[1].X + 60);
-                        y = RandomNumber.GetFloat(m_hands[1].Y - -60, m_hands[1].Y + 60);
+                        x = RandomNumber.GetFloat(m_hands[1].X - 60, m_hands[1].X + 60);
+                        y = RandomNumber.GetFloat(m_hands[1].Y - 60, m_hands[1].Y + 60);
 
                         EffectsHandler.Create(x, y, RandomNumber.GetFloat(0.4f, 0.8f), EffectsHandler.EffectType.Explosion);
 
