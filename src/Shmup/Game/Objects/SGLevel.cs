@@ -1182,9 +1182,9 @@ namespace Shmup.Game.Objects
 
             if(HasEarnedMedal())
             {
-                // TotalMedals is increased when DoesLevelHaveMedal is true, and before
-                // UnlockLevelMedal is called.
-                if(SaveLoadHelper.DoesLevelHaveMedal(m_world_index, (short)m_level_id))
+                // TotalMedals counts a level's medal once: only when the level did not have it
+                // yet, so this check comes before UnlockLevelMedal.
+                if(!SaveLoadHelper.DoesLevelHaveMedal(m_world_index, (short)m_level_id))
                 {
                     SaveLoadHelper.TotalMedals ++;
                 }

@@ -1,0 +1,131 @@
+using System;
+using System.Globalization;
+using System.IO;
+using System.Reflection;
+using System.Threading;
+using Engine.Lists;
+using Engine.Objects;
+using Microsoft.Xna.Framework;
+using Shmup.Game;
+using Xunit;
+
+namespace Shmup.Tests
+{
+    /// <summary>
+    /// Runs the one real Game1 of the test process frame by frame under Xvfb, with the
+    /// controller stand-in plugged in and the saves in a folder of its own.
+    /// </summary>
+    public static class GameDriver
+    {
+        #region members
+        private static Game1 m_game;
+        private static MethodInfo m_pump;
+        private static object m_platform;
+        #endregion
+
+        #region setup
+        /// <summary>The running game, started on first use as Program.Main starts it.</summary>
+        public static Game1 Game
+        {
+            get
+            {
+                if (m_game == null)
+                {
+                    CultureInfo.DefaultThreadCurrentCulture = new CultureInfo("en-GB");
+                    Thread.CurrentThread.CurrentCulture = new CultureInfo("en-GB");
+                    Environment.SetEnvironmentVariable("XDG_DATA_HOME", SaveRoot);
+                    Directory.SetCurrentDirectory(AppContext.BaseDirectory);
+
+                    m_game = new Game1();
+                    OuyaController.Attach(m_game);
+
+                    // RunOneFrame does not read SDL's events, which is where the controller is
+                    // seen: the platform's own loop step does that before each frame.
+                    m_platform = typeof(Microsoft.Xna.Framework.Game).GetField("Platform", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(m_game);
+                    m_pump = m_platform.GetType().GetMethod("SdlRunLoop", BindingFlags.Instance | BindingFlags.NonPublic);
+                }
+                return m_game;
+            }
+        }
+
+        /// <summary>Where this process keeps its saves: $XDG_DATA_HOME/SoulGrinder.</summary>
+        public static readonly string SaveRoot = Path.Combine(Path.GetTempPath(), "shmup-tests-" + Environment.ProcessId);
+
+        public static string SaveFolder { get { return Path.Combine(SaveRoot, "SoulGrinder"); } }
+        #endregion
+
+        #region stepping
+        public static void Frame()
+        {
+            Game1 game = Game;
+            m_pump.Invoke(m_platform, null);
+            game.RunOneFrame();
+        }
+
+        public static void Frames(int Count)
+        {
+            for (int i = 0; i < Count; i++)
+                Frame();
+        }
+
+        /// <summary>Steps until the condition holds; fails after MaxFrames.</summary>
+        public static void Until(Func<bool> Condition, int MaxFrames, string What)
+        {
+            for (int i = 0; i < MaxFrames; i++)
+            {
+                if (Condition())
+                    return;
+                Frame();
+            }
+            Assert.Fail("Not reached in " + MaxFrames + " frames: " + What);
+        }
+
+        /// <summary>Holds a controller button for a few frames, then lets it go.</summary>
+        public static void Press(int Button)
+        {
+            OuyaController.SetButton(Button, true);
+            Frames(4);
+            OuyaController.SetButton(Button, false);
+            Frames(4);
+        }
+        #endregion
+
+        #region looking
+        /// <summary>The enabled GUI that holds the named element, or null.</summary>
+        public static GUI ShownGuiWith(string Element)
+        {
+            for (int i = 0; i < GuiManager.Count; i++)
+            {
+                GUI gui = GuiManager.Get(i);
+                if (gui.Enabled && (gui.GetButton(Element) != null || gui.GetText(Element) != null))
+                    return gui;
+            }
+            return null;
+        }
+
+        /// <summary>Moves the selection to the button and presses A, as a player does.</summary>
+        public static void Choose(string ButtonName)
+        {
+            GUI gui = ShownGuiWith(ButtonName);
+            Assert.NotNull(gui);
+            GUI.Button button = gui.GetButton(ButtonName);
+            Until(() => { Step(gui, button); return gui.NavID == button.NavIndex; }, 200, "select " + ButtonName);
+            Press(OuyaController.ButtonA);
+        }
+
+        private static void Step(GUI Gui, GUI.Button Button)
+        {
+            if (Gui.NavID == Button.NavIndex)
+                return;
+            int button = Gui.NavID < Button.NavIndex ? OuyaController.DPadRight : OuyaController.DPadLeft;
+            Press(button);
+        }
+        #endregion
+    }
+
+    /// <summary>One game per process: every test that drives it runs in this one collection.</summary>
+    [CollectionDefinition("Game", DisableParallelization = true)]
+    public class GameCollection
+    {
+    }
+}
