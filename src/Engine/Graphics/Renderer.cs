@@ -22,9 +22,9 @@ namespace Engine.Graphics
         /// </summary>
         public static int Init(GraphicsDeviceManager Graphics, int BufferWidth, int BufferHeight, bool FullScreen, int ScreenWidth, int ScreenHeight)
         {
-            // Full screen is always forced; the FullScreen, ScreenWidth and ScreenHeight arguments
-            // are not used, and screen size is taken from the buffer size.
-            Graphics.IsFullScreen = true;
+            // Full screen follows the settings; the ScreenWidth and ScreenHeight arguments are not
+            // used, and screen size is taken from the buffer size.
+            Graphics.IsFullScreen = FullScreen;
             // creates a spriteBatch for drawing operations
             spriteBatch = new SpriteBatch(Graphics.GraphicsDevice);
 
