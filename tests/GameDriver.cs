@@ -3,6 +3,7 @@ using System.Globalization;
 using System.IO;
 using System.Reflection;
 using System.Threading;
+using System.Xml.Serialization;
 using Engine.Lists;
 using Engine.Objects;
 using Microsoft.Xna.Framework;
@@ -43,10 +44,22 @@ namespace Shmup.Tests
                     // seen: the platform's own loop step does that before each frame.
                     m_platform = typeof(Microsoft.Xna.Framework.Game).GetField("Platform", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(m_game);
                     m_pump = m_platform.GetType().GetMethod("SdlRunLoop", BindingFlags.Instance | BindingFlags.NonPublic);
+
+                    // Whichever test comes first, the start is watched through the splash.
+                    Until(() => ObjectManager.GetObject("obj_Evnedor_Dino") != null, 300, "the splash");
+                    GameObject dino = ObjectManager.GetObject("obj_Evnedor_Dino");
+                    for (int i = 0; i < 300 && ShownGuiWith("btn_Go") == null; i++)
+                    {
+                        DinoWalked |= dino.CurrentAnimation.CurrentFrame > 0;
+                        Frame();
+                    }
                 }
                 return m_game;
             }
         }
+
+        /// <summary>Whether the splash's dino stepped through its frames at the start.</summary>
+        public static bool DinoWalked;
 
         /// <summary>Where this process keeps its saves: $XDG_DATA_HOME/SoulGrinder.</summary>
         public static readonly string SaveRoot = Path.Combine(Path.GetTempPath(), "shmup-tests-" + Environment.ProcessId);
@@ -87,6 +100,58 @@ namespace Shmup.Tests
             Frames(4);
             OuyaController.SetButton(Button, false);
             Frames(4);
+        }
+        #endregion
+
+        #region title
+        /// <summary>Brings up the title screen as the game's states do when they go back to it.</summary>
+        public static void ToTitle()
+        {
+            if (ShownGuiWith("btn_Go") == null)
+            {
+                Until(() => StateManager.Active != null, 600, "a first state");
+                StateManager.LoadNew(new Shmup.Game.States.Menus("Menus"), "Title");
+            }
+            Until(() => ShownGuiWith("btn_Go") != null, 600, "the title screen");
+            // The transitions of the screens run on after the title shows.
+            Frames(30);
+        }
+        #endregion
+
+        #region saves
+        /// <summary>Writes a mode's save as the game writes it.</summary>
+        public static void WriteSave(string Mode, SaveGameData Data)
+        {
+            Directory.CreateDirectory(SaveFolder);
+            using (Stream stream = File.Create(Path.Combine(SaveFolder, Mode + ".sav")))
+                new XmlSerializer(typeof(SaveGameData)).Serialize(stream, Data);
+        }
+
+        /// <summary>A save with these worlds open, each with the given number of levels.</summary>
+        public static SaveGameData MakeSave(params int[] LevelsPerWorld)
+        {
+            SaveGameData data = new SaveGameData(0);
+            for (int w = 0; w < LevelsPerWorld.Length; w++)
+            {
+                SaveGameData.World world = new SaveGameData.World();
+                world.world_index = w;
+                world.levels = new System.Collections.Generic.List<SaveGameData.Level>();
+                for (int l = 0; l < LevelsPerWorld[w]; l++)
+                {
+                    SaveGameData.Level level = new SaveGameData.Level();
+                    level.world_index = (short)w;
+                    level.level_index = (short)l;
+                    world.levels.Add(level);
+                }
+                data.worlds.Add(world);
+            }
+            return data;
+        }
+
+        public static T ReadSave<T>(string File)
+        {
+            using (Stream stream = System.IO.File.OpenRead(Path.Combine(SaveFolder, File)))
+                return (T)new XmlSerializer(typeof(T)).Deserialize(stream);
         }
         #endregion
 

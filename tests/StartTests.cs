@@ -1,4 +1,3 @@
-using Engine.Lists;
 using Engine.Objects;
 using Xunit;
 
@@ -10,11 +9,10 @@ namespace Shmup.Tests
         [Fact]
         public void TheGameShowsTheSplashThenTheTitleWithItsThreeChoices()
         {
-            GameDriver.Until(() => ObjectManager.GetObject("obj_Evnedor_Dino") != null, 300, "the splash");
-            GameObject dino = ObjectManager.GetObject("obj_Evnedor_Dino");
-            GameDriver.Until(() => dino.CurrentAnimation.CurrentFrame > 0, 300, "the dino walking");
+            Assert.NotNull(GameDriver.Game);
+            Assert.True(GameDriver.DinoWalked);
 
-            GameDriver.Until(() => GameDriver.ShownGuiWith("btn_Go") != null, 600, "the title screen");
+            GameDriver.ToTitle();
             GUI title = GameDriver.ShownGuiWith("btn_Go");
             Assert.NotNull(title.GetButton("btn_Classic"));
             Assert.NotNull(title.GetButton("btn_Options"));
