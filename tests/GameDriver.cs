@@ -101,18 +101,32 @@ namespace Shmup.Tests
             OuyaController.SetButton(Button, false);
             Frames(4);
         }
+
+        /// <summary>Holds the stick and d-pad up (-1) or down (1) for some frames.</summary>
+        public static void Steer(int Direction, int Count)
+        {
+            int pad = Direction < 0 ? OuyaController.DPadUp : OuyaController.DPadDown;
+            OuyaController.SetButton(pad, true);
+            // The Ouya reported up as negative Y, which is SDL's down.
+            OuyaController.SetAxis(OuyaController.AxisLeftY, (short)(Direction < 0 ? 32767 : -32767));
+            Frames(Count);
+            OuyaController.SetButton(pad, false);
+            OuyaController.SetAxis(OuyaController.AxisLeftY, 0);
+        }
         #endregion
 
         #region title
         /// <summary>Brings up the title screen as the game's states do when they go back to it.</summary>
         public static void ToTitle()
         {
+            // The first frame starts the game, which runs on to the title.
+            Frame();
             if (ShownGuiWith("btn_Go") == null)
             {
-                Until(() => StateManager.Active != null, 600, "a first state");
+                State left = StateManager.Active;
                 StateManager.LoadNew(new Shmup.Game.States.Menus("Menus"), "Title");
+                Until(() => StateManager.Active != left && ShownGuiWith("btn_Go") != null, 600, "the title screen");
             }
-            Until(() => ShownGuiWith("btn_Go") != null, 600, "the title screen");
             // The transitions of the screens run on after the title shows.
             Frames(30);
         }
