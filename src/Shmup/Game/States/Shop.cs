@@ -531,7 +531,7 @@ namespace Shmup.Game.States
             m_mask_note_1.SetValue(Item.NoteLine1);
             m_mask_note_2.SetValue(Item.NoteLine2);
             m_mask_note_3.SetValue(Item.NoteLine3);
-            m_txt_modal_coins.SetValue(Item.Price, "{000}");
+            m_txt_modal_coins.SetValue(Item.Price, "{0:000}");
             
             // The mask preview shows the power-up currently equipped, so the body matches what the
             // player will look like.
@@ -981,7 +981,7 @@ namespace Shmup.Game.States
                 m_powerup_names[i].Enabled = true;
                 m_powerup_souls[i].CurrentAnimation.Visible = true;
                 // Three-digit price format, so 25 shows as "025".
-                m_powerup_prices[i].SetValue(m_powerup_data[i].Price, "{000}");
+                m_powerup_prices[i].SetValue(m_powerup_data[i].Price, "{0:000}");
                 if (i + 1 == SaveLoadHelper.ActivePowerup)
                 {
                     m_powerup_buttons[i].CurrentAnimation.SetSprite(m_powerup_equipped_button);
@@ -1049,7 +1049,7 @@ namespace Shmup.Game.States
                         m_mask_coins[i].CurrentAnimation.Visible = true;
 
                         m_mask_prices[i].Enabled = true;
-                        m_mask_prices[i].SetValue(m_masks_data[newIndex].Price, "{000}");
+                        m_mask_prices[i].SetValue(m_masks_data[newIndex].Price, "{0:000}");
 
                         m_mask_buttons[i].ButtonSprite = m_mask_buy_button;
                     }
