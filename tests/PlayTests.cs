@@ -57,5 +57,92 @@ namespace Shmup.Tests
             GameDriver.Choose("btn_Button_Next_Level");
             GameDriver.Until(() => GuiManager.Get("gui_LevelIntro").GetText("txt_Level_Name").GetValue() == "LEVEL 1-2", 600, "level 1-2");
         }
+
+        /// <summary>Puts the player where its hit box covers the other's centre.</summary>
+        private static void Touch(Engine.Objects.Actor Other)
+        {
+            Player player = (Player)ObjectManager.GetObject("obj_Player");
+            Microsoft.Xna.Framework.Vector2 box = player.HitBox.m_corners[0] - player.Location;
+            player.Location = Other.HitBox.m_corners[0] + new Microsoft.Xna.Framework.Vector2(Other.HitBox.Width, Other.HitBox.Height) / 2
+                - box - new Microsoft.Xna.Framework.Vector2(player.HitBox.Width, player.HitBox.Height) / 2;
+        }
+
+        [Fact]
+        public void PauseCoinsTheDangerAlertAndDeathThenRetry()
+        {
+            GameDriver.WriteSave("Console", GameDriver.MakeSave(1));
+            StartLevel("btn_0");
+            GameDriver.Frames(120);
+
+            // Start pauses and resumes.
+            GameDriver.Press(OuyaController.ButtonStart);
+            Assert.True(GuiManager.Get("gui_LevelPause").Enabled);
+            Assert.True(Engine.Core.Pause);
+            GameDriver.Press(OuyaController.ButtonStart);
+            Assert.False(GuiManager.Get("gui_LevelPause").Enabled);
+            Assert.False(Engine.Core.Pause);
+
+            // A coin counts once, on the HUD too.
+            Coin coin = (Coin)ObjectManager.GetObject("obj_coin_1");
+            GameDriver.Until(() => coin.Enabled, 1200, "the first coin");
+            Touch(coin);
+            GameDriver.Frames(2);
+            Touch(coin);
+            GameDriver.Frames(2);
+            Assert.True(coin.Collected);
+            Assert.Equal(1, ScoreKeeper.Coins);
+            Assert.Equal("01", GuiManager.Get("gui_HUD").GetText("txt_Coins").GetValue());
+
+            // Dying to a zombie while the danger alert shows counts in the stats.
+            GameDriver.Until(() => GuiManager.Get("gui_Danger").Enabled, 1200, "the danger alert");
+            int danger_deaths = SaveLoadHelper.Stats.DangerDeaths;
+            Shmup.Game.Actors.Enemies.Zombie zombie = (Shmup.Game.Actors.Enemies.Zombie)ObjectManager.GetObject("obj_Zombie_5");
+            GameDriver.Until(() => zombie.Enabled && zombie.HitBox.Enabled, 600, "a zombie");
+            Player player = (Player)ObjectManager.GetObject("obj_Player");
+            GameDriver.Until(() => { Touch(zombie); return player.Dead; }, 60, "the player's death");
+            GameDriver.Until(() => GuiManager.Get("gui_LevelPause").Enabled, 300, "the game over menu");
+            Assert.NotEqual("", GuiManager.Get("gui_LevelPause").GetText("txt_Insult").GetValue());
+            Assert.Equal(danger_deaths + 1, SaveLoadHelper.Stats.DangerDeaths);
+
+            // Retry plays the level again from its start.
+            int retries = SaveLoadHelper.TotalRetries;
+            GameDriver.Frames(30);
+            GameDriver.Choose("btn_Retry");
+            GameDriver.Until(() => !player.Dead && !GuiManager.Get("gui_LevelPause").Enabled, 600, "the level again");
+            Assert.Equal(retries + 1, SaveLoadHelper.TotalRetries);
+            Assert.Equal(0, ScoreKeeper.Coins);
+            Assert.False(coin.Enabled);
+        }
+
+        /// <summary>The level being played, as the world holds it.</summary>
+        public static Shmup.Game.Objects.SGLevel Level()
+        {
+            System.Reflection.BindingFlags hidden = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
+            object world = typeof(Shmup.Game.States.MainGame).GetField("m_active_world", hidden).GetValue(StateManager.Active);
+            return (Shmup.Game.Objects.SGLevel)typeof(World).GetField("m_active_level", hidden).GetValue(world);
+        }
+
+        [Fact]
+        public void TheMedalNeedsEveryCoinAndSoulAndCountsOnce()
+        {
+            GameDriver.WriteSave("Console", GameDriver.MakeSave(1));
+            StartLevel("btn_0");
+            GameDriver.Frames(60);
+            int medals = SaveLoadHelper.TotalMedals;
+
+            ScoreKeeper.Coins = 19;
+            ScoreKeeper.Souls = ScoreKeeper.MaxEnemies;
+            Level().FinishLevel();
+            Assert.False(GameDriver.ReadSave<SaveGameData>("Console.sav").worlds[0].levels[0].medal);
+            Assert.Equal(medals, SaveLoadHelper.TotalMedals);
+
+            ScoreKeeper.Coins = 20;
+            Level().FinishLevel();
+            Assert.True(GameDriver.ReadSave<SaveGameData>("Console.sav").worlds[0].levels[0].medal);
+            Assert.Equal(medals + 1, GameDriver.ReadSave<GenericSaveData>("generic.sav").m_total_medals);
+
+            Level().FinishLevel();
+            Assert.Equal(medals + 1, SaveLoadHelper.TotalMedals);
+        }
     }
 }

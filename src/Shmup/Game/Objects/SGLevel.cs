@@ -556,11 +556,13 @@ namespace Shmup.Game.Objects
                     if(Device.WasButtonPressed(Microsoft.Xna.Framework.Input.Buttons.A))
                     {
                         // On the results screen the first A press only skips the tally. Button
-                        // taps from that frame are cleared so the press does not also pick an
-                        // option.
+                        // taps are cleared and the results buttons locked until A is released, so
+                        // the press does not also pick an option.
                         if(!m_skip_score_ticking && !m_done)
                         {
                             m_skip_score_ticking = true;
+                            if(m_level_end_ref.Enabled)
+                                m_level_end_ref.Enabled = true;
                             m_level_next.WasTapped = false;
                             m_level_shop.WasTapped = false;
                             m_level_retry.WasTapped = false;
