@@ -144,5 +144,36 @@ namespace Shmup.Tests
             Level().FinishLevel();
             Assert.Equal(medals + 1, SaveLoadHelper.TotalMedals);
         }
+
+        [Fact]
+        public void TheEquippedMaskShieldAndMagnetWorkInPlay()
+        {
+            GameDriver.WriteSave("Console", GameDriver.MakeSave(1));
+            GameDriver.ToTitle();
+            SaveLoadHelper.ActiveMaskID = 3;
+            SaveLoadHelper.ActivePowerup = 2;
+            StartLevel("btn_0");
+            GameDriver.Frames(120);
+            Assert.Equal("spr_Mask_3", ObjectManager.GetObject("obj_Player_Head").CurrentAnimation.Sprite.Name);
+
+            // The shield takes the first hit.
+            Player player = (Player)ObjectManager.GetObject("obj_Player");
+            Shmup.Game.Actors.Enemies.Zombie zombie = (Shmup.Game.Actors.Enemies.Zombie)ObjectManager.GetObject("obj_Zombie_1");
+            GameDriver.Until(() => zombie.Enabled && zombie.HitBox.Enabled, 600, "a zombie");
+            Touch(zombie);
+            GameDriver.Frames(2);
+            Assert.False(player.Dead);
+            Assert.False(ObjectManager.GetObject("obj_Player_Shield").Enabled);
+
+            // The magnet draws the coins in.
+            SaveLoadHelper.ActivePowerup = 3;
+            Coin coin = (Coin)ObjectManager.GetObject("obj_coin_5");
+            GameDriver.Until(() => coin.Enabled && coin.ScreenPos.X < CameraManager.ActiveWidth, 600, "a coin in view");
+            float before = (coin.Location - player.Center).Length();
+            GameDriver.Frames(3);
+            Assert.True((coin.Location - player.Center).Length() < before / 2);
+            GameDriver.Until(() => coin.Collected, 60, "the coin reaching the player");
+            SaveLoadHelper.ActivePowerup = 0;
+        }
     }
 }
