@@ -8,6 +8,7 @@ using Engine.Lists;
 using Engine.Objects;
 using Microsoft.Xna.Framework;
 using Shmup.Game;
+using Shmup.Game.Actors;
 using Xunit;
 
 namespace Shmup.Tests
@@ -129,6 +130,43 @@ namespace Shmup.Tests
             }
             // The transitions of the screens run on after the title shows.
             Frames(30);
+        }
+        #endregion
+
+        #region playing
+        /// <summary>From the title, Go, then the level select's first open level.</summary>
+        public static void StartLevel(string Button)
+        {
+            ToTitle();
+            Choose("btn_Go");
+            Until(() => ShownGuiWith("txt_World_Name") != null, 300, "the level select");
+            Frames(60);
+            Choose(Button);
+            Until(() => GuiManager.Get("gui_HUD") != null && GuiManager.Get("gui_HUD").Enabled, 600, "the level's HUD");
+        }
+
+        /// <summary>Flies on, shooting, until the condition holds.</summary>
+        public static void PlayUntil(System.Func<bool> Condition, int MaxFrames, string What)
+        {
+            OuyaController.SetButton(OuyaController.ButtonA, true);
+            try
+            {
+                Until(() => Condition() || ((Player)ObjectManager.GetObject("obj_Player")).Dead, MaxFrames, What);
+            }
+            finally
+            {
+                OuyaController.SetButton(OuyaController.ButtonA, false);
+                Frames(4);
+            }
+            Assert.False(((Player)ObjectManager.GetObject("obj_Player")).Dead, "the player died before " + What);
+        }
+
+        /// <summary>The level being played, as the world holds it.</summary>
+        public static Shmup.Game.Objects.SGLevel Level()
+        {
+            System.Reflection.BindingFlags hidden = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
+            object world = typeof(Shmup.Game.States.MainGame).GetField("m_active_world", hidden).GetValue(StateManager.Active);
+            return (Shmup.Game.Objects.SGLevel)typeof(World).GetField("m_active_level", hidden).GetValue(world);
         }
         #endregion
 

@@ -9,41 +9,14 @@ namespace Shmup.Tests
     [Collection("Game")]
     public class PlayTests
     {
-        /// <summary>From the title, Go, then the level select's first open level.</summary>
-        public static void StartLevel(string Button)
-        {
-            GameDriver.ToTitle();
-            GameDriver.Choose("btn_Go");
-            GameDriver.Until(() => GameDriver.ShownGuiWith("txt_World_Name") != null, 300, "the level select");
-            GameDriver.Frames(60);
-            GameDriver.Choose(Button);
-            GameDriver.Until(() => GuiManager.Get("gui_HUD") != null && GuiManager.Get("gui_HUD").Enabled, 600, "the level's HUD");
-        }
-
-        /// <summary>Flies on, shooting, until the condition holds.</summary>
-        public static void PlayUntil(System.Func<bool> Condition, int MaxFrames, string What)
-        {
-            OuyaController.SetButton(OuyaController.ButtonA, true);
-            try
-            {
-                GameDriver.Until(() => Condition() || ((Player)ObjectManager.GetObject("obj_Player")).Dead, MaxFrames, What);
-            }
-            finally
-            {
-                OuyaController.SetButton(OuyaController.ButtonA, false);
-                GameDriver.Frames(4);
-            }
-            Assert.False(((Player)ObjectManager.GetObject("obj_Player")).Dead, "the player died before " + What);
-        }
-
         [Fact]
         public void PlayingOneOneToItsEndTalliesAndSavesTheScoreAndTheNextLevel()
         {
             GameDriver.WriteSave("Console", GameDriver.MakeSave(1));
-            StartLevel("btn_0");
+            GameDriver.StartLevel("btn_0");
             Assert.Equal("LEVEL 1-1", GuiManager.Get("gui_LevelIntro").GetText("txt_Level_Name").GetValue());
 
-            PlayUntil(() => GuiManager.Get("gui_LevelEnd").Enabled, 6000, "the level end");
+            GameDriver.PlayUntil(() => GuiManager.Get("gui_LevelEnd").Enabled, 6000, "the level end");
             Assert.True(ScoreKeeper.Score > 0);
 
             // A skips the counting up; the save already holds the result.
@@ -71,7 +44,7 @@ namespace Shmup.Tests
         public void PauseCoinsTheDangerAlertAndDeathThenRetry()
         {
             GameDriver.WriteSave("Console", GameDriver.MakeSave(1));
-            StartLevel("btn_0");
+            GameDriver.StartLevel("btn_0");
             GameDriver.Frames(120);
 
             // Start pauses and resumes.
@@ -114,34 +87,26 @@ namespace Shmup.Tests
             Assert.False(coin.Enabled);
         }
 
-        /// <summary>The level being played, as the world holds it.</summary>
-        public static Shmup.Game.Objects.SGLevel Level()
-        {
-            System.Reflection.BindingFlags hidden = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
-            object world = typeof(Shmup.Game.States.MainGame).GetField("m_active_world", hidden).GetValue(StateManager.Active);
-            return (Shmup.Game.Objects.SGLevel)typeof(World).GetField("m_active_level", hidden).GetValue(world);
-        }
-
         [Fact]
         public void TheMedalNeedsEveryCoinAndSoulAndCountsOnce()
         {
             GameDriver.WriteSave("Console", GameDriver.MakeSave(1));
-            StartLevel("btn_0");
+            GameDriver.StartLevel("btn_0");
             GameDriver.Frames(60);
             int medals = SaveLoadHelper.TotalMedals;
 
             ScoreKeeper.Coins = 19;
             ScoreKeeper.Souls = ScoreKeeper.MaxEnemies;
-            Level().FinishLevel();
+            GameDriver.Level().FinishLevel();
             Assert.False(GameDriver.ReadSave<SaveGameData>("Console.sav").worlds[0].levels[0].medal);
             Assert.Equal(medals, SaveLoadHelper.TotalMedals);
 
             ScoreKeeper.Coins = 20;
-            Level().FinishLevel();
+            GameDriver.Level().FinishLevel();
             Assert.True(GameDriver.ReadSave<SaveGameData>("Console.sav").worlds[0].levels[0].medal);
             Assert.Equal(medals + 1, GameDriver.ReadSave<GenericSaveData>("generic.sav").m_total_medals);
 
-            Level().FinishLevel();
+            GameDriver.Level().FinishLevel();
             Assert.Equal(medals + 1, SaveLoadHelper.TotalMedals);
         }
 
@@ -152,7 +117,7 @@ namespace Shmup.Tests
             GameDriver.ToTitle();
             SaveLoadHelper.ActiveMaskID = 3;
             SaveLoadHelper.ActivePowerup = 2;
-            StartLevel("btn_0");
+            GameDriver.StartLevel("btn_0");
             GameDriver.Frames(120);
             Assert.Equal("spr_Mask_3", ObjectManager.GetObject("obj_Player_Head").CurrentAnimation.Sprite.Name);
 

@@ -14,7 +14,9 @@ namespace Shmup.Tests
         /// <summary>An actor with a box of its own size at its location.</summary>
         private class Box : Actor
         {
-            public Box(float X, float Y, float Width, float Height, bool Collects) : base("box")
+            private static int sm_boxes;
+
+            public Box(float X, float Y, float Width, float Height, bool Collects, string Name = null) : base(Name ?? "box_" + sm_boxes++)
             {
                 m_game_pos = new Vector2(X, Y);
                 m_hit_box = new Engine.Objects.BoundingBox(this, Engine.Objects.BoundingBox.BoxType.Hit, Width, Height, 0, 0);
@@ -87,6 +89,15 @@ namespace Shmup.Tests
             Physics.GetActorCollisions(low, low);
             low.DoCollisions();
             high.DoCollisions();
+            Assert.Equal(1, low.Hits + high.Hits);
+
+            // Actors of one kind share a name and pass each other by.
+            Box twin = new Box(0, 100, 100, 100, true, low.Name);
+            Physics.GetActorCollisions(twin, low);
+            Physics.GetActorCollisions(low, twin);
+            twin.DoCollisions();
+            low.DoCollisions();
+            Assert.Equal(0, twin.Hits);
             Assert.Equal(1, low.Hits + high.Hits);
 
             Box checker = low.Hits == 1 ? low : high;

@@ -19,11 +19,12 @@ namespace Engine.Physics
         /// <summary>
         /// Logs a collision on Check when its box overlaps Other's: bounding boxes against a
         /// surface, hit boxes against any other actor. When both actors collect collisions the
-        /// pair is logged once, on the one with the lower ID, so a hit is serviced once.
+        /// pair is logged once, on the one with the lower ID, so a hit is serviced once. Actors of
+        /// one kind share a name and pass each other by.
         /// </summary>
         public static void GetActorCollisions(Actor Check, Actor Other)
         {
-            if (Check == Other || !Check.Enabled || !Other.Enabled)
+            if (Check.Name == Other.Name || !Check.Enabled || !Other.Enabled)
                 return;
 
             if (Other.m_get_collisions && Other.ID < Check.ID)
