@@ -34,7 +34,7 @@ namespace Shmup.Game.Actors.Enemies
             : base(Parameters)
         {
 
-            m_type = "Mortimer";
+            m_type = "Mortarmer";
 
             m_hit_box = new BoundingBox(this, BoundingBox.BoxType.Hit,
                 110.0f,
