@@ -211,6 +211,7 @@ namespace Shmup.Game.Actors.Enemies
         /// </summary>
         public override void TakeHit(float Damage, Vector2 Location)
         {
+            m_hurt_alarm.ReStart();
             m_health -= Damage;
             if (m_health <= 0)
             {
