@@ -129,7 +129,6 @@ namespace Shmup.Game.Actors.Enemies
                 HitBox.Enabled = false ;
                 CurrentAnimation.SetSprite(SpriteManager.Get("spr_Punker_dead"));
                 m_is_dead++;
-                Enabled = false;
             }
             else if (m_is_dead > 0)
             {
