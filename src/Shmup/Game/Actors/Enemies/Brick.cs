@@ -100,7 +100,6 @@ namespace Shmup.Game.Actors.Enemies
                 {
                     SaveLoadHelper.Stats.BricksBroken++;
 
-                    Enabled = false;
                     m_hit_box.Enabled = false;
                     m_surface.Enabled = false;
 
