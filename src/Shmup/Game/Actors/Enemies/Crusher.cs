@@ -138,10 +138,10 @@ namespace Shmup.Game.Actors.Enemies
 
 		public override void Initialise( string Parameters )
 		{
+			Enabled = true;
+
 			for ( int i = 0; i < m_blocks.Length; ++i )
 				m_blocks[ i ].Enabled = false;
-
-			Enabled = true;
 
 			string[] parameters = Parameters.Split( ',' );
 			// A field that fails to parse becomes 0, but fields 0 to 6 must be present.
