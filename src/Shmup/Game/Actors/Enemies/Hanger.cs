@@ -91,8 +91,8 @@ namespace Shmup.Game.Actors.Enemies
         public override void TakeHit(float Damage, Vector2 Location)
         {
             // Ignores hits while it is right of the camera's far edge, so it cannot be broken
-            // before it shows on screen.
-            if (X < (CameraManager.m_active.m_location.X + CameraManager.ActiveWidth))
+            // before it shows on screen, and once it has snapped.
+            if (m_health > 0 && X < (CameraManager.m_active.m_location.X + CameraManager.ActiveWidth))
             {
                 m_health -= Damage;
                 if (m_health <= 0)
