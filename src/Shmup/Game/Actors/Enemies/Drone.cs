@@ -79,15 +79,16 @@ namespace Shmup.Game.Actors.Enemies
 
         /// <summary>
         /// Flash while the hurt alarm runs, and make sure flashing is cleared once it ends so the
-        /// sprite is not left in its flashed state.
+        /// sprite is not left in its flashed state. A dead drone does neither, as a flash would
+        /// show its hidden sprite again.
         /// </summary>
         public override void Step(GameTime gameTime)
         {
-            if (!m_hurt_alarm.IsDone)
+            if (!m_hurt_alarm.IsDone && m_health > 0)
             {
                 ToggleFlash(m_hurt_alarm.Remaining.TotalMilliseconds);
             }
-            else if (m_flashing)
+            else if (m_flashing && m_health > 0)
             {
                 ToggleFlash(0);
             }
