@@ -102,12 +102,13 @@ namespace Shmup.Game.Actors.Enemies
 
 		public override void HandleCollision( Collision Collision )
 		{
-			if ( Collision.Subject.BasicType == BasicTypes.Surface )
+			if ( Collision.Subject.BasicType == BasicTypes.Surface && Collision.Subject != m_surface )
 			{
-				// The Crusher stops only when the overlap is at least one step's travel, so
-				// glancing contacts do not halt it.
+				// The Crusher stops for good only when the overlap is at least one step's travel,
+				// so glancing contacts do not halt it. Its own surface always overlaps it and is
+				// not counted.
 				if ( Math.Abs( Collision.Intersection.Y ) >= m_speed.Y )
-					m_speed = Vector2.Zero;
+					m_block_speed = 0;
 			}
 		}
 
