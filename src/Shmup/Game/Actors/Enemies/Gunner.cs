@@ -89,11 +89,12 @@ namespace Shmup.Game.Actors.Enemies
 
         public override void Step(GameTime gameTime)
         {
-            if (!m_hurt_alarm.IsDone)
+            // Flashes only while alive, as a flash would show the hidden sprite again.
+            if (!m_hurt_alarm.IsDone && m_health > 0)
             {
                 ToggleFlash(m_hurt_alarm.Remaining.TotalMilliseconds);
             }
-            else if (m_flashing)
+            else if (m_flashing && m_health > 0)
             {
                 ToggleFlash(0);
             }
@@ -236,6 +237,7 @@ namespace Shmup.Game.Actors.Enemies
         /// </summary>
         public override void TakeHit(float Damage, Vector2 Location)
         {
+            m_hurt_alarm.ReStart();
             m_health -= Damage;
             if (m_health <= 0)
             {
