@@ -67,11 +67,12 @@ namespace Shmup.Game.Actors.Enemies
 
         public override void Step(GameTime gameTime)
         {
-            if (!m_hurt_alarm.IsDone)
+            // Flashes only while alive, as a flash would show the hidden sprite again.
+            if (!m_hurt_alarm.IsDone && m_health > 0)
             {
                 ToggleFlash(m_hurt_alarm.Remaining.TotalMilliseconds);
             }
-            else if (m_flashing)
+            else if (m_flashing && m_health > 0)
             {
                 ToggleFlash(0);
             }
@@ -137,6 +138,7 @@ namespace Shmup.Game.Actors.Enemies
             m_cargo.X = m_surface.X - 40;
             m_cargo.Y = m_surface.Y - 20;
             
+            CurrentAnimation.Visible = true;
             CurrentAnimation.Play();
             m_health = 10;
 
