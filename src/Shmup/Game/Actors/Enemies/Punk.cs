@@ -87,10 +87,11 @@ namespace Shmup.Game.Actors.Enemies
 
         public  override void HandleCollision(Collision Collision)
         {
-            if (Collision.Subject.BasicType == GameObject.BasicTypes.Surface)
+            if (Collision.Subject.BasicType == GameObject.BasicTypes.Surface && m_is_dead == 0)
             {
                 // Contact on Y only means floor or ceiling. Any X contact after a jump turns on
-                // m_dissappear, which lets the Punk fall through.
+                // m_dissappear, which lets the Punk fall through. A dead Punk neither lands nor
+                // jumps, so its death sprite stays.
                 if (Collision.Intersection.X == 0 && Collision.Intersection.Y != 0)
                 {
                     // A landing is only counted when the jump force has run out and the Punk was
