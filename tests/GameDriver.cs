@@ -23,6 +23,7 @@ namespace Shmup.Tests
         private static Game1 m_game;
         private static MethodInfo m_pump;
         private static object m_platform;
+        private static readonly FieldInfo m_accumulated = typeof(Microsoft.Xna.Framework.Game).GetField("_accumulatedElapsedTime", BindingFlags.Instance | BindingFlags.NonPublic);
         #endregion
 
         #region setup
@@ -69,10 +70,15 @@ namespace Shmup.Tests
         #endregion
 
         #region stepping
+        /// <summary>
+        /// One update (and draw) of 1/60 s of game time, run at once: the game's clock is told a
+        /// whole frame has passed, so it does not wait for it as a real frame would.
+        /// </summary>
         public static void Frame()
         {
             Game1 game = Game;
             m_pump.Invoke(m_platform, null);
+            m_accumulated.SetValue(game, game.TargetElapsedTime);
             game.RunOneFrame();
         }
 

@@ -35,6 +35,9 @@ namespace Shmup.Tests
         private static void Touch(Engine.Objects.Actor Other)
         {
             Player player = (Player)ObjectManager.GetObject("obj_Player");
+            // Boxes follow their owners when they step; these may not have stepped yet.
+            Other.HitBox.Update();
+            player.HitBox.Update();
             Microsoft.Xna.Framework.Vector2 box = player.HitBox.m_corners[0] - player.Location;
             player.Location = Other.HitBox.m_corners[0] + new Microsoft.Xna.Framework.Vector2(Other.HitBox.Width, Other.HitBox.Height) / 2
                 - box - new Microsoft.Xna.Framework.Vector2(player.HitBox.Width, player.HitBox.Height) / 2;
@@ -58,11 +61,9 @@ namespace Shmup.Tests
             // A coin counts once, on the HUD too.
             Coin coin = (Coin)ObjectManager.GetObject("obj_coin_1");
             GameDriver.Until(() => coin.Enabled, 1200, "the first coin");
+            GameDriver.Until(() => { Touch(coin); return coin.Collected; }, 60, "the coin picked up");
             Touch(coin);
             GameDriver.Frames(2);
-            Touch(coin);
-            GameDriver.Frames(2);
-            Assert.True(coin.Collected);
             Assert.Equal(1, ScoreKeeper.Coins);
             Assert.Equal("01", GuiManager.Get("gui_HUD").GetText("txt_Coins").GetValue());
 
