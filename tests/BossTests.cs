@@ -32,9 +32,12 @@ namespace Shmup.Tests
             GameDriver.WriteSave("Console", save);
             GameDriver.ToTitle();
             int saved = SaveLoadHelper.Stats.WorldsSaved;
-            GameDriver.Choose("btn_Go");
-            GameDriver.Until(() => GameDriver.ShownGuiWith("txt_World_Name") != null, 300, "the level select");
-            GameDriver.Frames(60);
+            GameDriver.ToLevelSelect();
+
+            // World 3 on the level select has the boss button in place of the eight levels.
+            Engine.Objects.GUI select = GameDriver.ShownGuiWith("txt_World_Name");
+            Assert.Equal("FINAL BATTLE", select.GetText("txt_World_Name").GetValue());
+            Assert.False(select.GetButton("btn_0").Enabled);
             GameDriver.Choose("btn_Boss");
             GameDriver.Until(() => ObjectManager.GetObject("obj_SoulGrinder") != null && ObjectManager.GetObject("obj_SoulGrinder").Enabled, 900, "the boss");
             SoulGrinder boss = (SoulGrinder)ObjectManager.GetObject("obj_SoulGrinder");

@@ -137,6 +137,14 @@ namespace Shmup.Tests
             // The transitions of the screens run on after the title shows.
             Frames(30);
         }
+
+        /// <summary>Go on the title, then the level select once its shutters have opened.</summary>
+        public static void ToLevelSelect()
+        {
+            Choose("btn_Go");
+            Until(() => ShownGuiWith("txt_World_Name") != null, 300, "the level select");
+            Frames(60);
+        }
         #endregion
 
         #region playing
@@ -144,9 +152,7 @@ namespace Shmup.Tests
         public static void StartLevel(string Button)
         {
             ToTitle();
-            Choose("btn_Go");
-            Until(() => ShownGuiWith("txt_World_Name") != null, 300, "the level select");
-            Frames(60);
+            ToLevelSelect();
             Choose(Button);
             Until(() => GuiManager.Get("gui_HUD") != null && GuiManager.Get("gui_HUD").Enabled, 600, "the level's HUD");
         }

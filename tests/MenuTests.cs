@@ -25,9 +25,7 @@ namespace Shmup.Tests
             File.Delete(Path.Combine(GameDriver.SaveFolder, "Classic.sav"));
 
             GameDriver.ToTitle();
-            GameDriver.Choose("btn_Go");
-            GameDriver.Until(() => GameDriver.ShownGuiWith("txt_World_Name") != null, 300, "the level select");
-            GameDriver.Frames(60);
+            GameDriver.ToLevelSelect();
             Assert.Equal("THE GRAVEYARD", Shown("txt_World_Name"));
             Assert.Equal("0,001,234", Shown("txt_score_0"));
             Assert.Equal("1-8", Shown("txt_7"));
@@ -58,23 +56,6 @@ namespace Shmup.Tests
             Assert.False(select.GetText("txt_1").Enabled);
             Assert.False(select.GetButton("btn_Next").Enabled);
             Assert.Single(GameDriver.ReadSave<SaveGameData>("Classic.sav").worlds);
-        }
-
-        [Fact]
-        public void WorldThreeShowsTheBossButtonInsteadOfTheLevels()
-        {
-            SaveGameData save = GameDriver.MakeSave(8, 8, 8, 1);
-            save.m_current_world = 3;
-            GameDriver.WriteSave("Console", save);
-
-            GameDriver.ToTitle();
-            GameDriver.Choose("btn_Go");
-            GameDriver.Until(() => GameDriver.ShownGuiWith("txt_World_Name") != null, 300, "the level select");
-            GameDriver.Frames(60);
-            GUI select = GameDriver.ShownGuiWith("txt_World_Name");
-            Assert.Equal("FINAL BATTLE", Shown("txt_World_Name"));
-            Assert.True(select.GetButton("btn_Boss").Enabled);
-            Assert.False(select.GetButton("btn_0").Enabled);
         }
 
         [Fact]

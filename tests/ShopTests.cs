@@ -18,9 +18,7 @@ namespace Shmup.Tests
         {
             GameDriver.WriteSave("Console", GameDriver.MakeSave(1));
             GameDriver.ToTitle();
-            GameDriver.Choose("btn_Go");
-            GameDriver.Until(() => GameDriver.ShownGuiWith("txt_World_Name") != null, 300, "the level select");
-            GameDriver.Frames(60);
+            GameDriver.ToLevelSelect();
             SaveLoadHelper.CurrentCoins = 100;
             SaveLoadHelper.CurrentSouls = 30;
             SaveLoadHelper.ActivePowerup = 0;

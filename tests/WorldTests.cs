@@ -18,9 +18,7 @@ namespace Shmup.Tests
             save.m_current_world = 1;
             GameDriver.WriteSave("Console", save);
             GameDriver.ToTitle();
-            GameDriver.Choose("btn_Go");
-            GameDriver.Until(() => GameDriver.ShownGuiWith("txt_World_Name") != null, 300, "the level select");
-            GameDriver.Frames(60);
+            GameDriver.ToLevelSelect();
             Assert.Equal("ROBOT FACTORY", GameDriver.ShownGuiWith("txt_World_Name").GetText("txt_World_Name").GetValue());
             GameDriver.Choose("btn_0");
 
