@@ -54,13 +54,11 @@ namespace Shmup.Tests
                     GameDriver.Press(OuyaController.ButtonA);
                     GameDriver.Choose("btn_Button_Next_Level");
 
-                    // Next after a world's last level goes back to the level select, where the
-                    // next world is open.
+                    // Next after a world's last level goes back to the level select, which opens
+                    // on the next world.
                     if (level == 7)
                     {
                         GameDriver.Until(() => GameDriver.ShownGuiWith("txt_World_Name") != null, 600, "the level select");
-                        GameDriver.Frames(60);
-                        GameDriver.Press(OuyaController.ButtonY);
                         GameDriver.Until(() => GameDriver.ShownGuiWith("txt_World_Name").GetText("txt_World_Name").GetValue() == "THE CITY", 300, "world 2");
                         GameDriver.Frames(60);
                         GameDriver.Choose("btn_0");
