@@ -108,18 +108,6 @@ namespace Shmup.Tests
             OuyaController.SetButton(Button, false);
             Frames(4);
         }
-
-        /// <summary>Holds the stick and d-pad up (-1) or down (1) for some frames.</summary>
-        public static void Steer(int Direction, int Count)
-        {
-            int pad = Direction < 0 ? OuyaController.DPadUp : OuyaController.DPadDown;
-            OuyaController.SetButton(pad, true);
-            // The Ouya reported up as negative Y, which is SDL's down.
-            OuyaController.SetAxis(OuyaController.AxisLeftY, (short)(Direction < 0 ? 32767 : -32767));
-            Frames(Count);
-            OuyaController.SetButton(pad, false);
-            OuyaController.SetAxis(OuyaController.AxisLeftY, 0);
-        }
         #endregion
 
         #region title
