@@ -288,7 +288,7 @@ namespace Engine.Objects
         }
 
         /// <summary>
-        /// Reads the XML layout from the Android assets. A missing root "gui" element or its "name"
+        /// Reads the XML layout from the content files. A missing root "gui" element or its "name"
         /// attribute throws out of here and out of the constructor.
         /// </summary>
         protected bool LoadFromStream( string LevelDataUri )

@@ -57,7 +57,7 @@ namespace Shmup.Game
 
         protected bool LoadFromStream(string WorldDataUri)
         {
-            // The file is read from the Android app assets through the running activity.
+            // The file is read from the app's content files through TitleContainer.
             XDocument doc = XDocument.Load(TitleContainer.OpenStream(WorldDataUri));
 
             m_song = null;

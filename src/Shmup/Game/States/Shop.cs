@@ -761,7 +761,7 @@ namespace Shmup.Game.States
 
         public void LoadMaskData()
         {
-            // Mask data comes from the Android asset bundle, not the content pipeline.
+            // Mask data comes from the raw content files, not the content pipeline.
             XDocument doc = XDocument.Load(TitleContainer.OpenStream("Content/Data/Masks.xml"));
             var all_masks = doc.Element("masks").Elements();
             foreach (XElement curElement in all_masks)
