@@ -54,12 +54,7 @@ namespace Shmup.Tests
             {
                 for (int frame = 0; frame < 20000 && !(StateManager.Active is Menus); frame++)
                 {
-                    Engine.Objects.Actor target = Target();
-                    float dy = target == null ? 300 - player.Center.Y : target.HitBox.m_corners[0].Y + target.HitBox.Height / 2 - player.Center.Y;
-                    int direction = dy < -10 ? -1 : dy > 10 ? 1 : 0;
-                    OuyaController.SetButton(OuyaController.DPadUp, direction < 0);
-                    OuyaController.SetButton(OuyaController.DPadDown, direction > 0);
-                    OuyaController.SetAxis(OuyaController.AxisLeftY, (short)(-direction * 32767));
+                    GameDriver.LineUp(Target(), 300);
                     if (frame % 10 != 0)
                         GameDriver.Game.SuppressDraw();
                     GameDriver.Frame();

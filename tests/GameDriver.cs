@@ -156,9 +156,26 @@ namespace Shmup.Tests
             finally
             {
                 OuyaController.SetButton(OuyaController.ButtonA, false);
+                OuyaController.SetButton(OuyaController.DPadUp, false);
+                OuyaController.SetButton(OuyaController.DPadDown, false);
+                OuyaController.SetAxis(OuyaController.AxisLeftY, 0);
                 Frames(4);
             }
             Assert.False(((Player)ObjectManager.GetObject("obj_Player")).Dead, "the player died before " + What);
+        }
+
+        /// <summary>
+        /// Steers the player for one frame towards the height of the middle of the target's hit
+        /// box, or of RestY when there is no target; level with it, up and down are let go.
+        /// </summary>
+        public static void LineUp(Engine.Objects.Actor Target, float RestY)
+        {
+            Player player = (Player)ObjectManager.GetObject("obj_Player");
+            float dy = (Target == null ? RestY : Target.HitBox.m_corners[0].Y + Target.HitBox.Height / 2) - player.Center.Y;
+            int direction = dy < -10 ? -1 : dy > 10 ? 1 : 0;
+            OuyaController.SetButton(OuyaController.DPadUp, direction < 0);
+            OuyaController.SetButton(OuyaController.DPadDown, direction > 0);
+            OuyaController.SetAxis(OuyaController.AxisLeftY, (short)(-direction * 32767));
         }
 
         /// <summary>The level being played, as the world holds it.</summary>

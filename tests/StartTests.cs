@@ -9,10 +9,8 @@ namespace Shmup.Tests
         [Fact]
         public void TheGameShowsTheSplashThenTheTitleWithItsThreeChoices()
         {
-            Assert.NotNull(GameDriver.Game);
-            Assert.True(GameDriver.DinoWalked);
-
             GameDriver.ToTitle();
+            Assert.True(GameDriver.DinoWalked);
             GUI title = GameDriver.ShownGuiWith("btn_Go");
             Assert.NotNull(title.GetButton("btn_Classic"));
             Assert.NotNull(title.GetButton("btn_Options"));
