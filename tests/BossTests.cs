@@ -54,7 +54,7 @@ namespace Shmup.Tests
             {
                 for (int frame = 0; frame < 20000 && !(StateManager.Active is Menus); frame++)
                 {
-                    GameDriver.LineUp(Target(), 300);
+                    GameDriver.LineUp(player, Target(), 300);
                     if (frame % 10 != 0)
                         GameDriver.Game.SuppressDraw();
                     GameDriver.Frame();

@@ -24,6 +24,8 @@ namespace Shmup.Tests
         private static MethodInfo m_pump;
         private static object m_platform;
         private static readonly FieldInfo m_accumulated = typeof(Microsoft.Xna.Framework.Game).GetField("_accumulatedElapsedTime", BindingFlags.Instance | BindingFlags.NonPublic);
+        private static readonly FieldInfo m_previous_ticks = typeof(Microsoft.Xna.Framework.Game).GetField("_previousTicks", BindingFlags.Instance | BindingFlags.NonPublic);
+        private static readonly FieldInfo m_timer = typeof(Microsoft.Xna.Framework.Game).GetField("_gameTimer", BindingFlags.Instance | BindingFlags.NonPublic);
         #endregion
 
         #region setup
@@ -78,6 +80,11 @@ namespace Shmup.Tests
         {
             Game1 game = Game;
             m_pump.Invoke(m_platform, null);
+            // Tick adds the real time since the last frame: without it, a slow frame runs more
+            // updates. The timer starts at the first frame.
+            System.Diagnostics.Stopwatch timer = (System.Diagnostics.Stopwatch)m_timer.GetValue(game);
+            if (timer != null)
+                m_previous_ticks.SetValue(game, timer.Elapsed.Ticks);
             m_accumulated.SetValue(game, game.TargetElapsedTime);
             game.RunOneFrame();
         }
@@ -168,10 +175,9 @@ namespace Shmup.Tests
         /// Steers the player for one frame towards the height of the middle of the target's hit
         /// box, or of RestY when there is no target; level with it, up and down are let go.
         /// </summary>
-        public static void LineUp(Engine.Objects.Actor Target, float RestY)
+        public static void LineUp(Player Player, Engine.Objects.Actor Target, float RestY)
         {
-            Player player = (Player)ObjectManager.GetObject("obj_Player");
-            float dy = (Target == null ? RestY : Target.HitBox.m_corners[0].Y + Target.HitBox.Height / 2) - player.Center.Y;
+            float dy = (Target == null ? RestY : Target.HitBox.m_corners[0].Y + Target.HitBox.Height / 2) - Player.Center.Y;
             int direction = dy < -10 ? -1 : dy > 10 ? 1 : 0;
             OuyaController.SetButton(OuyaController.DPadUp, direction < 0);
             OuyaController.SetButton(OuyaController.DPadDown, direction > 0);

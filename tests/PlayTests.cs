@@ -21,14 +21,14 @@ namespace Shmup.Tests
             Player player = (Player)ObjectManager.GetObject("obj_Player");
             float start = player.Center.Y;
             Shmup.Game.Actors.Enemies.Zombie zombie = (Shmup.Game.Actors.Enemies.Zombie)ObjectManager.GetObject("obj_Zombie_1");
-            GameDriver.PlayUntil(() => { GameDriver.LineUp(zombie.Enabled ? zombie : null, start); return ScoreKeeper.Souls > 0; }, 1200, "the first zombie's soul");
+            GameDriver.PlayUntil(() => { GameDriver.LineUp(player, zombie.Enabled ? zombie : null, start); return ScoreKeeper.Souls > 0; }, 1200, "the first zombie's soul");
             Assert.Equal(1, ScoreKeeper.Enemies);
             Assert.Equal(2000, ScoreKeeper.Score);
             Assert.Equal(1, ScoreKeeper.Souls);
             Assert.Equal("01", GuiManager.Get("gui_HUD").GetText("txt_Souls").GetValue());
 
             // Back at its start height, it flies on to the level end.
-            GameDriver.PlayUntil(() => { GameDriver.LineUp(null, start); return GuiManager.Get("gui_LevelEnd").Enabled; }, 6000, "the level end");
+            GameDriver.PlayUntil(() => { GameDriver.LineUp(player, null, start); return GuiManager.Get("gui_LevelEnd").Enabled; }, 6000, "the level end");
 
             // A skips the counting up; the save already holds the result.
             GameDriver.Press(OuyaController.ButtonA);
