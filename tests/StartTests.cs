@@ -1,3 +1,4 @@
+using Engine.Lists;
 using Engine.Objects;
 using Xunit;
 
@@ -14,6 +15,11 @@ namespace Shmup.Tests
             GUI title = GameDriver.ShownGuiWith("btn_Go");
             Assert.NotNull(title.GetButton("btn_Classic"));
             Assert.NotNull(title.GetButton("btn_Options"));
+
+            // The sheet the start loaded loads again from what is already there.
+            Microsoft.Xna.Framework.Graphics.Texture2D sheet = SpriteManager.Get("spr_Loading").Sheet;
+            Assert.Contains("spr_Loading", SpriteManager.LoadSheet("Constants", "Constants"));
+            Assert.Same(sheet, SpriteManager.Get("spr_Loading").Sheet);
         }
     }
 }

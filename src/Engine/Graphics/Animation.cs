@@ -232,13 +232,18 @@ namespace Engine.Graphics
                 }
                 m_sprite_sequence_delays = FrameDelays;
             }
+            else
+            {
+                // A sequence without delays uses FrameDelay, not an earlier sequence's delays.
+                m_sprite_sequence_delays = null;
+            }
 
             m_sequence = Sequence;
             // Sequence must hold at least one sprite; the first entry becomes the active sprite
-            // and playback starts at its frame 0.
+            // and playback starts at its first frame in the current direction.
             m_sprite = m_sequence[0];
             m_curr_sprite = 0;
-            m_curr_frame = 0;
+            m_curr_frame = (m_modifier == Modifier.Reverse) ? m_sprite.FrameCount - 1 : 0;
         }
 
         /// <summary>Gets/sets the AnimationTweak that this animation will run</summary>
@@ -341,6 +346,8 @@ namespace Engine.Graphics
                             // dereference the sequence
                             m_sequence = null;
                         }
+                        else if (m_modifier == Modifier.Reverse)
+                            m_curr_frame = m_sequence[m_curr_sprite].FrameCount - 1;
                         else
                             m_curr_frame = 0;
                     }

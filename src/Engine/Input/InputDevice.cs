@@ -95,9 +95,9 @@ namespace Engine.Input
         {
             // A null profile keeps the current mappings.
             if (Profile == null) return;
-            // Only gamepad mappings are reset; mouse mappings from earlier profiles stay, and
-            // same-named entries are overwritten.
+            // Both maps are reset, so controls of an earlier profile do not stay mapped.
             m_gamepad_button_mapping.Clear();
+            m_mouse_button_mapping.Clear();
 
             // The root must be "control_mappings" with a "show_mouse" attribute, or this line
             // throws. Any value other than "true" leaves mouse visibility unchanged.
@@ -244,15 +244,15 @@ namespace Engine.Input
                 }
                 else if(m_mouse_button_mapping[con_name] == MouseButtons.ScrollDown)
                 {
-                    // The wheel is compared with the last Update. An increase counts as ScrollDown
-                    // and a decrease as ScrollUp.
+                    // The wheel is compared with the last Update. The value rises as the wheel turns
+                    // forward, so a decrease counts as ScrollDown and an increase as ScrollUp.
                     MouseState ms = Mouse.GetState();
-                    found = ms.ScrollWheelValue > m_old_mouse_state.ScrollWheelValue;
+                    found = ms.ScrollWheelValue < m_old_mouse_state.ScrollWheelValue;
                 }
                 else if (m_mouse_button_mapping[con_name] == MouseButtons.ScrollUp)
                 {
                     MouseState ms = Mouse.GetState();
-                    found = ms.ScrollWheelValue < m_old_mouse_state.ScrollWheelValue;
+                    found = ms.ScrollWheelValue > m_old_mouse_state.ScrollWheelValue;
                 }
             }
 
@@ -273,8 +273,11 @@ namespace Engine.Input
             //at this point, not valid or found in control mappings, so fail
             bool found = false;
 
-            // Only mouse mappings are edge-checked here; controls mapped to gamepad buttons always
-            // return false.
+            // A gamepad button counts on the update it went down, as WasButtonPressed reports it;
+            // the mouse is only consulted if it did not.
+            if (m_gamepad_button_mapping.ContainsKey(con_name))
+                found = WasButtonPressed(m_gamepad_button_mapping[con_name]);
+
             if (!found && !found && m_mouse_button_mapping.ContainsKey(con_name))
             {
                 if (m_mouse_button_mapping[con_name] == MouseButtons.LeftButton)
@@ -302,12 +305,12 @@ namespace Engine.Input
                     MouseState ms = Mouse.GetState();
                     // Scroll has no press edge, so this is the same wheel comparison that
                     // IsControlIssued uses.
-                    found = ms.ScrollWheelValue > m_old_mouse_state.ScrollWheelValue;
+                    found = ms.ScrollWheelValue < m_old_mouse_state.ScrollWheelValue;
                 }
                 else if (m_mouse_button_mapping[con_name] == MouseButtons.ScrollUp)
                 {
                     MouseState ms = Mouse.GetState();
-                    found = ms.ScrollWheelValue < m_old_mouse_state.ScrollWheelValue;
+                    found = ms.ScrollWheelValue > m_old_mouse_state.ScrollWheelValue;
                 }
             }
             
@@ -426,11 +429,10 @@ namespace Engine.Input
             float scale = Renderer.Scale;
 
             Location = GetMousePosition();
-            // GetMousePosition already divides by scale, and this line divides again before
-            // subtracting the offset. Example: at scale 2 with offset X 10, raw X 800 gives
-            // 800/2/2 - 10 = 190.
-            Location.X = (int)(((float)Location.X / scale) - ofs.X);
-            Location.Y = (int)(((float)Location.Y / scale) - ofs.Y);
+            // GetMousePosition already divides by scale, so only the offset is taken off here.
+            // Example: at scale 2 with offset X 10, raw X 800 gives 800/2 - 10 = 390.
+            Location.X = (int)((float)Location.X - ofs.X);
+            Location.Y = (int)((float)Location.Y - ofs.Y);
 
             if (IsLeftMouseButtonDown())
             {

@@ -193,9 +193,10 @@ namespace Engine.Lists
                 if (Name == cam.m_name)
                 {
                     m_active = cam;
-                    // Clearing the delta keeps the switch itself from counting as movement on this
-                    // frame.
+                    // Clearing the delta, and the old position it is taken from, keeps the switch
+                    // itself from counting as movement on this frame.
                     m_active.m_delta = Vector2.Zero;
+                    m_active.m_old_pos = Vector2.Zero;
 
                     // Returns 1 if found, -1 otherwise.
                     return 1;
@@ -217,6 +218,7 @@ namespace Engine.Lists
                 // camera id.
                 m_active = m_cameras[Index];
                 m_active.m_delta = Vector2.Zero;
+                m_active.m_old_pos = Vector2.Zero;
 
 
                 return 1;

@@ -299,10 +299,12 @@ namespace Engine.Lists
             if(m_foreground != null)
                 m_foreground = null;
 
+            // The lists stay, emptied with their pending adds and removes, so the next scene can
+            // add objects at once.
             m_objects.Clear();
-            // After this the list is null, so Add or Update throw until m_objects is assigned
-            // again. The pending and actor lists are left as they were.
-            m_objects = null;
+            m_to_add.Clear();
+            m_to_remove.Clear();
+            m_actors.Clear();
         }
 #endregion
 

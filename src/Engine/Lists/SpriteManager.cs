@@ -30,9 +30,8 @@ namespace Engine.Lists
             string texture_asset_name = string.Format("Sprites/{0}/{1}", Location, Name);
             string asset_name = string.Format("Content/Sprites/{0}/{1}.xml", Location, Name);
 
-            // The cache lookup uses the full asset path, while line 38 stores under the bare Name,
-            // so this lookup only hits when a sheet was added under a key equal to that path.
-            Texture2D texture = SpriteManager.GetSheet(texture_asset_name);
+            // A sheet already loaded is found under the Name it was stored under.
+            Texture2D texture = SpriteManager.GetSheet(Name);
             if (texture == null)
             {
                 // Below full load scale the reduced assets are used, and both the texture and the
@@ -46,8 +45,8 @@ namespace Engine.Lists
                 SpriteManager.AddSheet(Name, texture);                
             }
             List<String> output = new List<string>();
-            // The XML is read every call even when the texture was cached, so calling twice for
-            // the same sheet adds duplicate keys and Dictionary.Add throws.
+            // The XML is read every call even when the texture was cached; a sheet loaded again
+            // puts its sprites back under the same names.
             XDocument doc = XDocument.Load(Microsoft.Xna.Framework.TitleContainer.OpenStream(asset_name));
             XElement sheet = doc.Element("TextureAtlas");
             foreach (XElement elem in sheet.Elements("animation"))
@@ -56,7 +55,7 @@ namespace Engine.Lists
                 Sprite sprite = new Sprite(ia, elem, texture);
                 if (sprite.FrameCount > 0)
                 {
-                    m_sprites.Add(ia, sprite);
+                    m_sprites[ia] = sprite;
                 }
                 output.Add(ia);
             }

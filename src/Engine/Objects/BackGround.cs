@@ -100,10 +100,20 @@ namespace Engine.Objects
                 int width = m_animation.Width;
                 int height = m_animation.Height;
                 m_current_scroll += m_scroll_speed;
-                // Only Y scroll wraps at one image height; X scroll keeps growing without limit.
+                // Y scroll wraps at one image height; a tiled layer's X scroll wraps at one tile step
+                // either way, so its start stays by the camera.
                 if (m_current_scroll.Y > height)
                 {
                     m_current_scroll.Y -= height;
+                }
+                float step_x = width + Location.X + Offset.X;
+                if (TileX && m_current_scroll.X > step_x)
+                {
+                    m_current_scroll.X -= step_x;
+                }
+                else if (TileX && m_current_scroll.X < -step_x)
+                {
+                    m_current_scroll.X += step_x;
                 }
                 
                 //calculate the layer draw start position
@@ -112,10 +122,10 @@ namespace Engine.Objects
                 temp += Location.X + m_current_scroll.X;
                 temp -= 10000f;
                 // Pulling the start back one tile plus gap keeps tiled layers covering the left
-                // edge of the view.
-                if(TileX && temp > cam_x)//when tiling we want the layer to start outside the camera
+                // edge of the view, which is the camera's X without the 10000.
+                if(TileX && temp > m_delta_total.X)//when tiling we want the layer to start outside the camera
                 {
-                    temp -= width + Location.X;
+                    temp -= width + Location.X + Offset.X;
                 }
                 m_start_pos.X = temp;
 

@@ -225,6 +225,14 @@ namespace Engine.Objects
                         actor_params = actor_name;
                     }
 
+                    // An actor kept from an earlier Initialise of the level gives way to the new
+                    // one, so loading the level again does not add its name twice.
+                    if (m_loaded_actors.ContainsKey(actor_name))
+                    {
+                        Lists.ObjectManager.Remove(m_loaded_actors[actor_name]);
+                        m_loaded_actors.Remove(actor_name);
+                    }
+
                     temp_actor = LoadActor(actor_name, 
                                            child_node.Attribute( "type" ).Value,
                                            actor_params);
@@ -262,9 +270,9 @@ namespace Engine.Objects
                     string sheet_location = Node.Attribute( "location" ).Value;
 
                     Lists.SpriteManager.LoadSheet( sheet_name, sheet_location );
-                    // Entries added here are later split on '|' in Unload. Each entry is expected
-                    // to hold a sheet name and a location separated by '|'.
-                    m_loaded_sheets.AddRange( Lists.SpriteManager.LoadSheet( sheet_name, sheet_location ) );
+                    // Entries added here are later split on '|' in Unload. Each entry holds a
+                    // sheet name and a location separated by '|'.
+                    m_loaded_sheets.Add( sheet_name + "|" + sheet_location );
 
                     break;
                 }
