@@ -20,6 +20,12 @@ namespace Shmup.Tests
             // adds its points, and its soul, once picked up, shows on the HUD.
             Player player = (Player)ObjectManager.GetObject("obj_Player");
             float start = player.Center.Y;
+
+            // The d-pad alone, with the stick at rest, flies the player up.
+            OuyaController.SetButton(OuyaController.DPadUp, true);
+            GameDriver.Until(() => player.Center.Y < start - 40, 300, "the d-pad flying the player up");
+            OuyaController.SetButton(OuyaController.DPadUp, false);
+
             Shmup.Game.Actors.Enemies.Zombie zombie = (Shmup.Game.Actors.Enemies.Zombie)ObjectManager.GetObject("obj_Zombie_1");
             GameDriver.PlayUntil(() => { GameDriver.LineUp(player, zombie.Enabled ? zombie : null, start); return ScoreKeeper.Souls > 0; }, 1200, "the first zombie's soul");
             Assert.Equal(1, ScoreKeeper.Enemies);

@@ -351,7 +351,7 @@ namespace Shmup.Game.Actors
             m_muzzle_flash_2.CurrentAnimation.Visible = false;
 
             // setup head animation
-            m_head.CurrentAnimation.SetSprite(SpriteManager.Get("spr_Mask_" + m_current_mask));
+            m_head.CurrentAnimation.SetSprite(SpriteManager.Get("spr_Mask_" + SaveLoadHelper.ActiveMaskID));
             m_head.CurrentAnimation.FrameDelay = this.CurrentAnimation.FrameDelay;
             m_head.Location = this.Location + m_head_offset;
 
@@ -448,9 +448,9 @@ namespace Shmup.Game.Actors
                 // check if the player is accelerating or decelerating or holding a constant vertical speed
                 if (m_down || m_up)
                 {
-                    // Stick tilt sets the vertical speed; full tilt (|Y| = 1) gives 20, a digital
-                    // press with the stick at rest gives 0.
-                    m_speed.Y = 20 * Math.Abs(Input.GetSticks().Left.Y);
+                    // Stick tilt sets the vertical speed; full tilt (|Y| = 1) gives 20, and so does
+                    // a digital press with the stick at rest.
+                    m_speed.Y = Input.GetSticks().Left.Y != 0 ? 20 * Math.Abs(Input.GetSticks().Left.Y) : 20;
                 }
                 else
                 {
@@ -611,7 +611,7 @@ namespace Shmup.Game.Actors
             // GetInt(0, 2) must return 0 or 1 to index the two-entry shot array.
             int index = RandomNumber.GetInt(0, 2);
 
-            SoundManager.Play(m_gun_shots[index] );
+            SoundManager.Play(m_gun_shots[index], m_shot_volume, 0, 0);
 
 
         } // FireShot()

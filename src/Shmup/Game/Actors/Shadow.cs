@@ -94,9 +94,10 @@ namespace Shmup.Game.Actors
             {
                 Surface surface = (Surface)Collision.Subject;
 
-                // Only surfaces below the owner count; the same surface again does not force the
-                // scale to be worked out afresh.
-                if (m_target_surface != surface && surface.Y > m_owner.Y)
+                // Only surfaces below the owner count, and of those the nearest wins; the same
+                // surface again does not force the scale to be worked out afresh.
+                if (m_target_surface != surface && surface.Y > m_owner.Y &&
+                    (m_target_surface == null || surface.Y < m_target_surface.Y))
                 {
                     m_target_surface = surface;
                     m_new_surface = true;

@@ -130,9 +130,9 @@ namespace Shmup.Game.Actors.Enemies
         }
         private void UpdateBlock()
         {
-            // Frame follows lost health against a divisor of 30, e.g. health 5 of a 4-frame
-            // sprite: 4 - ceil(0.667*4) = 1.
-            CurrentAnimation.CurrentFrame = CurrentAnimation.FrameCount - (int)Math.Ceiling(((m_health / 30) * CurrentAnimation.FrameCount));
+            // Frame follows lost health against the starting 10, e.g. health 5 of a 4-frame
+            // sprite: 4 - ceil(0.5*4) = 2.
+            CurrentAnimation.CurrentFrame = CurrentAnimation.FrameCount - (int)Math.Ceiling(((m_health / 10) * CurrentAnimation.FrameCount));
         }
 
         public override void HandleCollision(Collision Collision)

@@ -235,14 +235,15 @@ namespace Shmup.Game.Actors.Enemies
             }
 
             // Spawned left of the camera it flies right and is drawn mirrored; otherwise it flies
-            // left and the tilt is reversed.
+            // left and the tilt is reversed. A strafer keeps its X direction of 0 either way.
             if (m_game_pos.X < CameraManager.m_active.m_location.X)
                 CurrentAnimation.Flip = SpriteEffects.FlipHorizontally;
             else
             {
                 CurrentAnimation.Flip = SpriteEffects.None;
-                // -1 here also stops the camera-follow in Step.
-                m_direction.X = -1;
+                // A charger's -1 here also stops the camera-follow in Step.
+                if (m_curr_mode == ChopperMode.Charge)
+                    m_direction.X = -1;
                 CurrentAnimation.Rotation *= -1;
             }
 

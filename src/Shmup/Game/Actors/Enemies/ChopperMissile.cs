@@ -100,7 +100,7 @@ namespace Shmup.Game.Actors.Enemies
                 m_drop = true;
 
                 m_hit_box.Width = 60.0f;
-                m_hit_box.Height = 50.0f;
+                m_hit_box.Height = 100.0f;
                 m_hit_box.OffsetX = 20.0f;
                 m_hit_box.OffsetY = 0.0f;
             }

@@ -104,8 +104,6 @@ namespace Shmup.Game.Actors.Enemies
             m_ladder.Location = m_game_pos + sm_ladder_offset;
             m_arm.Location = m_game_pos + sm_arm_offset;
 
-            Vector2 p = Center;
-
             // Once it is 321 pixels below its start on the way down, it stops and runs the firing
             // sequence.
             if ((m_game_pos.Y > (m_start_y + 321)) && (m_direction.Y == 1))
@@ -177,7 +175,7 @@ namespace Shmup.Game.Actors.Enemies
                 if (m_muzzle_flash.CurrentAnimation.IsPlaying)
                 {
                     // Keeps the flash with the body while it plays.
-                    m_muzzle_flash.Location = p + m_muzzle_flash_offset;
+                    m_muzzle_flash.Location = m_game_pos + m_muzzle_flash_offset;
                 }
             }
             base.Step(gameTime);

@@ -63,6 +63,8 @@ namespace Shmup.Game.Actors.Enemies
             {
                 ((Player)Collision.Subject).HitEnemy(this, Collision.Intersection, Collision.ApproachDirection);
                 Enabled = false;
+                // A disabled mine no longer steps, so its looped hum is stopped here.
+                m_sfx_mine_hum.Stop();
                 EffectsHandler.Create(m_game_pos.X, m_game_pos.Y, 1.0f, EffectsHandler.EffectType.Explosion);
             }
         }
@@ -83,12 +85,11 @@ namespace Shmup.Game.Actors.Enemies
 
             CurrentAnimation.Rotation = (float)angleInRadians;
 
-            // When it wraps at 360 degrees the angle restarts and Y snaps back to the start,
-            // ending any small drift.
+            // Past 360 degrees the angle wraps by one full turn, keeping the overshoot, so the
+            // next step carries on around the circle.
             if (m_rot_angle > 360)
             {
-                m_rot_angle = 0;
-                m_game_pos.Y = m_start_pos.Y;
+                m_rot_angle -= 360;
             }
 
 

@@ -88,8 +88,9 @@ namespace Shmup.Game.Actors.Enemies
             // Move
             m_direction = m_destination - m_game_pos;
             // If the ball sits exactly on its destination the vector is zero, and normalising it
-            // gives NaN components.
-            m_direction.Normalize();
+            // would give NaN components, so it is left at zero and the ball holds still.
+            if (m_direction != Vector2.Zero)
+                m_direction.Normalize();
 
             // Grow
             if (!((m_game_pos - m_destination).Length() < 10))

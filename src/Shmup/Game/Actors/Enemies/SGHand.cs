@@ -143,7 +143,7 @@ namespace Shmup.Game.Actors.Enemies
             m_name = (m_hand_type == Hands.Hand1 ? "obj_SoulGrinder_Hand1" : "obj_SoulGrinder_Hand2");
 
             // This is a 200 ms hurt alarm keyed by m_name, so m_name has to be assigned before
-            // this line. The finalizer removes the alarm by the same name.
+            // this line. Dispose removes the alarm by the same name.
             m_hurt_alarm = Engine.Utilities.Alarms.New(m_name, 0, 0, 200, false);
 
             // The hand is not a soul, so the soul object the base created is removed from the
@@ -154,13 +154,16 @@ namespace Shmup.Game.Actors.Enemies
 
 
         /// <summary>
-        /// Destructor.
+        /// Dispose.
         /// </summary>
 
-        ~SGHand()
+        public override void Dispose()
         {
-            // Runs only when the object is collected, so the alarm stays registered until then.
+            // Runs on the game thread when the hand is removed, before a later boss registers a
+            // hand alarm of the same name.
             Engine.Utilities.Alarms.Remove(m_hurt_alarm.Name);
+
+            base.Dispose();
         }
 
 

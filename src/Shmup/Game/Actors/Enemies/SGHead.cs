@@ -71,13 +71,15 @@ namespace Shmup.Game.Actors.Enemies
 
 
         /// <summary>
-        /// Destructor.
+        /// Dispose.
         /// </summary>
 
-        ~SGHead()
+        public override void Dispose()
         {
-            // Removes the hurt alarm by name. This runs only when the object is collected.
+            // Removes the hurt alarm by name, on the game thread when the head is removed.
             Engine.Utilities.Alarms.Remove(m_hurt_alarm.Name);
+
+            base.Dispose();
         }
 
 

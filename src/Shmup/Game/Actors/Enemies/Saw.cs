@@ -173,12 +173,12 @@ namespace Shmup.Game.Actors.Enemies
                 int tracks_created = 0;
                 int distance_moved_for_track = 80;
                 // One track piece per 80 units of route, plus one extra to cover both ends.
-                // Example: a route of 400 gives 5 + 1 = 6 pieces. A route longer than about 799
-                // would need more than the 10 pieces that exist.
+                // Example: a route of 400 gives 5 + 1 = 6 pieces. A route of 800 or more is held to
+                // the 10 pieces that exist, so its track stops short of the far end.
                 int tracks_needed = (int)(m_destination - m_start_pos).Length() / distance_moved_for_track;
                 if (tracks_needed > 0)
                 {
-                    tracks_needed++;
+                    tracks_needed = Math.Min(tracks_needed + 1, m_track.Length);
                     
                     int i = 0;
                     tracks_created = 0;

@@ -85,9 +85,9 @@ namespace Shmup.Game.Actors.Enemies
 
                 Vector2 _center = Center;
 
-                // The death timer steps through segments at 0, 10 and 20. Each segment stays put,
-                // spawning crumble every frame, until its Y offset has passed the hole, then jumps
-                // ahead. The offsets are 470, 375 and 205 from the top.
+                // The death timer counts up one a frame and runs a segment at 0, 10 and 20. A
+                // segment still out of the hole crumbles; one already inside it jumps the timer to
+                // the frame before the next segment. The offsets are 470, 375 and 205 from the top.
                 if (m_death_explosion_time == 0)
                 {
                     
@@ -109,7 +109,8 @@ namespace Shmup.Game.Actors.Enemies
                     }
                     else
                     {
-                        m_death_explosion_time = 10;
+                        // The increment below moves it to 10 on the next frame.
+                        m_death_explosion_time = 9;
                     }
 
                     
@@ -134,7 +135,8 @@ namespace Shmup.Game.Actors.Enemies
                     }
                     else
                     {
-                        m_death_explosion_time = 20;
+                        // The increment below moves it to 20 on the next frame.
+                        m_death_explosion_time = 19;
                     }                    
                 }
                 else if (m_death_explosion_time == 20)

@@ -112,7 +112,7 @@ namespace Shmup.Game.Actors.Enemies
                         m_speed.X = 20;
                         // A lerp weight of 0.001 keeps almost all of the current Y, so the squid
                         // tracks the player's height only very slowly.
-                        Center = new Vector2(Center.X, MathHelper.Lerp(m_player_ref.Center.Y, Center.Y, 0.001f));
+                        Center = new Vector2(Center.X, MathHelper.Lerp(Center.Y, m_player_ref.Center.Y, 0.001f));
                     }
                     else
                     {

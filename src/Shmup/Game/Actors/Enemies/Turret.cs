@@ -62,8 +62,8 @@ namespace Shmup.Game.Actors.Enemies
             float pos_x = 0.0f;
             float pos_y = 0.0f;
 
-            // Parameters are "x,y,dir". Coordinates that fail to parse become 0. The third value
-            // is always read for the blast, so it must be present.
+            // Parameters are "x,y[,dir]". Coordinates that fail to parse become 0. Without a
+            // known third value the turret and its blast keep the facing they had.
             string[] strargs = Parameters.Split(',');
             float.TryParse(strargs[0], out pos_x);
             float.TryParse(strargs[1], out pos_y);
@@ -108,7 +108,7 @@ namespace Shmup.Game.Actors.Enemies
             CurrentAnimation.Visible = true;
             CurrentAnimation.Stop();
             // Orientation comes first, so the blast is set up facing the same way as the turret.
-            m_blast.Initialise( strargs[2].Trim());
+            m_blast.Initialise(strargs.Length > 2 ? strargs[2].Trim() : "");
             m_blast.SetSprite(m_spr_laser_dots);
             m_blast.Enabled = true;
 

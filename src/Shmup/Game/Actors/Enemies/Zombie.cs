@@ -135,7 +135,7 @@ namespace Shmup.Game.Actors.Enemies
                 {
                     // After a headshot, the zombie is disabled only once the flying head has
                     // fallen fully below the buffer.
-                    if (m_head.Location.Y + m_head.CurrentAnimation.Height > Renderer.BufferHeight)
+                    if (m_head.Location.Y > Renderer.BufferHeight)
                     {
                         Enabled = false;
                     }
