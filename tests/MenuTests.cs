@@ -74,6 +74,23 @@ namespace Shmup.Tests
 
             GameDriver.Choose("btn_Music");
             Assert.Equal(before, GameDriver.ReadSave<GenericSaveData>("generic.sav").m_music_on);
+
+            // Stats, then credits, with the stick held down while the shutters close on them.
+            GameDriver.Frames(30);
+            foreach (string page in new[] { "txt_Coins", "txt_Credit_0" })
+            {
+                int button = page == "txt_Coins" ? OuyaController.ButtonY : OuyaController.ButtonX;
+                OuyaController.SetButton(button, true);
+                GameDriver.Frames(2);
+                OuyaController.SetButton(button, false);
+                OuyaController.SetAxis(OuyaController.AxisLeftY, -32767);
+                GameDriver.Until(() => GameDriver.ShownGuiWith(page) != null, 300, page);
+                OuyaController.SetAxis(OuyaController.AxisLeftY, 0);
+                GameDriver.Frames(60);
+                GameDriver.Press(OuyaController.ButtonB);
+                GameDriver.Until(() => GameDriver.ShownGuiWith("btn_Music") != null, 300, "back to the options");
+                GameDriver.Frames(60);
+            }
         }
     }
 }

@@ -129,6 +129,29 @@ namespace Shmup.Tests
         }
 
         [Fact]
+        public void ASmallScoreIsTalliedToItsEndAndRetryAfterwardsAddsNoCoinsAgain()
+        {
+            GameDriver.WriteSave("Console", GameDriver.MakeSave(1));
+            GameDriver.StartLevel("btn_0");
+            GameDriver.Frames(60);
+            int coins = SaveLoadHelper.CurrentCoins;
+
+            // With a powerup on there is no bonus, so 30 points are all the tally has to count.
+            SaveLoadHelper.ActivePowerup = 1;
+            ScoreKeeper.Score = 30;
+            ScoreKeeper.Coins = 5;
+            GameDriver.Level().FinishLevel();
+            Assert.Equal(coins + 5, SaveLoadHelper.CurrentCoins);
+            GameDriver.Until(() => GuiManager.Get("gui_LevelEnd").GetText("txt_Score").GetValue() == "0,000,030", 600, "the score tallied");
+
+            // Once the tally is over, Retry: the finished level's coins are already counted.
+            GameDriver.Frames(30);
+            GameDriver.Choose("btn_Button_Retry");
+            GameDriver.Until(() => !GuiManager.Get("gui_LevelEnd").Enabled, 600, "the level again");
+            Assert.Equal(coins + 5, SaveLoadHelper.CurrentCoins);
+        }
+
+        [Fact]
         public void TheEquippedMaskShieldAndMagnetWorkInPlay()
         {
             GameDriver.WriteSave("Console", GameDriver.MakeSave(1));

@@ -61,6 +61,21 @@ namespace Shmup.Tests
             Assert.Equal(10, SaveLoadHelper.CurrentCoins);
             Assert.False(SaveLoadHelper.IsMaskBought(2));
             Assert.Equal(1, SaveLoadHelper.ActiveMaskID);
+
+            // Back twice from page two while the shutters close stops at the first page.
+            GameDriver.Frames(30);
+            GameDriver.Choose("btn_Alert_Okay");
+            GameDriver.Press(OuyaController.ButtonY);
+            GameDriver.Frames(60);
+            for (int tap = 0; tap < 2; tap++)
+            {
+                OuyaController.SetButton(OuyaController.ButtonX, true);
+                GameDriver.Frames(2);
+                OuyaController.SetButton(OuyaController.ButtonX, false);
+                GameDriver.Frames(2);
+            }
+            GameDriver.Frames(60);
+            Assert.False(Shop().GetButton("btn_Back").Enabled);
         }
     }
 }

@@ -106,9 +106,10 @@ namespace Shmup.Game.Objects
                 {
                     if (Loop == true)
                     {
-                        // Only resets the index. Start is not called, so the position and next
-                        // target stay as they were.
-                        m_current_waypoint_index = -1;
+                        // Only resets the index, one step behind where Start puts it in either
+                        // direction, so the next waypoint reached loads the first target again.
+                        // Start is not called, so the position and next target stay as they were.
+                        m_current_waypoint_index = Reverse == true ? m_waypoints.Count : -1;
                     }
                     else
                     {
@@ -137,9 +138,11 @@ namespace Shmup.Game.Objects
 
             m_current_pos = m_waypoints[m_current_waypoint_index];
 
-            // Only the target is mirrored. The start position comes from the list unmirrored.
+            // The start position is mirrored along with the target.
             if (m_mirrored_x == true) m_next_waypoint.X = -m_next_waypoint.X;
             if (m_mirrored_y == true) m_next_waypoint.Y = -m_next_waypoint.Y;
+            if (m_mirrored_x == true) m_current_pos.X = -m_current_pos.X;
+            if (m_mirrored_y == true) m_current_pos.Y = -m_current_pos.Y;
 
             m_old_direction = Vector2.Zero;
             Active = true;
@@ -156,10 +159,12 @@ namespace Shmup.Game.Objects
             {
                 m_current_waypoint_index--;
 
-                // When no further target exists, m_next_waypoint keeps its last value and is still
-                // negated below.
+                // When no further target exists, m_next_waypoint keeps its last value, already
+                // mirrored, so it is not negated again below.
                 if (m_current_waypoint_index > 1)
                     m_next_waypoint = m_waypoints[m_current_waypoint_index - 1];
+                else
+                    return;
             }
             else
             {
@@ -167,6 +172,8 @@ namespace Shmup.Game.Objects
 
                 if (m_current_waypoint_index < m_waypoints.Count - 1)
                     m_next_waypoint = m_waypoints[m_current_waypoint_index + 1];
+                else
+                    return;
             }
 
             if (m_mirrored_x == true) m_next_waypoint.X = -m_next_waypoint.X;

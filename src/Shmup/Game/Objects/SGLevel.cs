@@ -594,13 +594,17 @@ namespace Shmup.Game.Objects
 
                     if(m_level_retry.WasTapped)
                     {
-                        // Retry adds this run's coins and souls to the saved totals.
+                        // Retry adds this run's coins and souls to the saved totals, unless the
+                        // level is done: FinishLevel has added them already.
                         AddMiles(false);
                         SaveLoadHelper.TotalRetries ++;
-                        SaveLoadHelper.TotalCoins += ScoreKeeper.Coins;
-                        SaveLoadHelper.CurrentCoins += ScoreKeeper.Coins;
-                        SaveLoadHelper.TotalSouls += ScoreKeeper.Souls;
-                        SaveLoadHelper.CurrentSouls += ScoreKeeper.Souls;
+                        if(m_state != SGLevel.LevelState.Done)
+                        {
+                            SaveLoadHelper.TotalCoins += ScoreKeeper.Coins;
+                            SaveLoadHelper.CurrentCoins += ScoreKeeper.Coins;
+                            SaveLoadHelper.TotalSouls += ScoreKeeper.Souls;
+                            SaveLoadHelper.CurrentSouls += ScoreKeeper.Souls;
+                        }
                         m_complete_action = LevelCompletionAction.Replay;
                         TogglePause(false);
                         m_level_retry.WasTapped = false;
@@ -760,7 +764,7 @@ namespace Shmup.Game.Objects
                         if(m_ready_go.CurrentAnimation.Scale >= 0.48f)
                         {
                             byte a = m_ready_go.CurrentAnimation.Tint.A;
-                            a -= 20;
+                            a = (byte)Math.Max(a - 20, 0);
                             m_ready_go.CurrentAnimation.SetAlpha(a);
                         }
 
@@ -991,8 +995,10 @@ namespace Shmup.Game.Objects
                                 if(m_results_wait_time <= 0)
                                 {
                                     // The score was already raised by the bonus in FinishLevel.
-                                    // For example, 250,000 counts up in steps of 5,000.
+                                    // Each frame adds 1 + score/50, so 250,000 counts up in steps
+                                    // of 5,001 and a score below 50 still finishes.
                                     int scr = ScoreKeeper.Score;
+                                    m_results_display ++;
                                     if(m_results_display <= scr)
                                     {
                                         SoundManager.Play(m_score_chime);

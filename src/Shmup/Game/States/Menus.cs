@@ -493,8 +493,9 @@ namespace Shmup.Game.States
 
                                             // Upward scrolling stops once the first stat line is
                                             // back at its starting height of 620 or lower down, so
-                                            // the list cannot be pulled past its top.
-                                            if (m_stats[0].Location.Y >= 620f)
+                                            // the list cannot be pulled past its top. The list is
+                                            // null until the shutters first close on this page.
+                                            if (m_stats != null && m_stats[0].Location.Y >= 620f)
                                             {
                                                 m_stats_scroll_speed = 0f;
                                             }
@@ -542,7 +543,7 @@ namespace Shmup.Game.States
 
                                             // Same stop as for stats: the first credits line may
                                             // not go below its start height of 620.
-                                            if (m_credits[0].Location.Y >= 620f)
+                                            if (m_credits != null && m_credits[0].Location.Y >= 620f)
                                             {
                                                 m_credits_scroll_speed = 0f;
                                             }

@@ -440,6 +440,8 @@ namespace Shmup.Game.States
                     SaveLoadHelper.CurrentSouls -= m_powerup_data[m_modal_mask_index].Price;
                     UpdateCurrency();
                     SetPowerups();
+                    // Saved at once, as a normal purchase is.
+                    SaveLoadHelper.SaveGenericData();
                 }
                 HideAlert();
                 HideMaskModal();
@@ -999,6 +1001,8 @@ namespace Shmup.Game.States
             m_btn_back.Enabled = true;
             m_btn_next.Enabled = true;
             
+            // The page is stored first so the clamps below keep it in range.
+            m_mask_page = MaskPage;
             // Keeps the stored page from going below 0.
             if (m_mask_page <= 0)
             {
@@ -1033,7 +1037,6 @@ namespace Shmup.Game.States
                 m_powerup_souls[i].CurrentAnimation.Visible = false;
             }
 
-            m_mask_page = MaskPage;
             int mask_base = m_mask_page * (m_mask_icons.Length);
             for (int i = 0; i < m_mask_icons.Length; i++)
             {
