@@ -24,14 +24,19 @@ namespace Shmup.Tests
             GameDriver.Frames(60);
         }
 
-        private static float CameraX { get { return CameraManager.m_active.m_location.X; } }
+        /// <summary>The named enemy, initialised 700 right of the camera's left edge.</summary>
+        private static T BringOn<T>(string Name, string Rest) where T : Enemy
+        {
+            T enemy = (T)ObjectManager.GetObject(Name);
+            enemy.Initialise((CameraManager.m_active.m_location.X + 700) + "," + Rest);
+            return enemy;
+        }
 
         [Fact]
         public void ASnakeKilledHalfOutOfItsHoleCrumblesFromItsNextSegment()
         {
             StartWorld(0);
-            Snake snake = (Snake)ObjectManager.GetObject("obj_Snake_1");
-            snake.Initialise((CameraX + 700) + ",520");
+            Snake snake = BringOn<Snake>("obj_Snake_1", "520");
             GameDriver.Frame();
 
             // Risen 400 out of its hole: its lowest segment is still in it, the next one is out.
@@ -50,8 +55,7 @@ namespace Shmup.Tests
 
             // Level with the player it charges; once it lunges, the player dropping away is
             // followed only a little each frame.
-            Squid squid = (Squid)ObjectManager.GetObject("obj_Squid_1");
-            squid.Initialise((CameraX + 700) + ",0");
+            Squid squid = BringOn<Squid>("obj_Squid_1", "0");
             squid.Center = new Vector2(squid.Center.X, player.Center.Y);
             GameDriver.Until(() => squid.CurrentAnimation.Sprite.Name == "spr_jellyfish_attack" && squid.CurrentAnimation.CurrentFrame > 2, 300, "the squid's lunge");
             float height = squid.Center.Y;
@@ -73,8 +77,7 @@ namespace Shmup.Tests
         public void AStrafingChopperRightOfTheViewKeepsItsPlaceOnScreen()
         {
             StartWorld(2);
-            Chopper chopper = (Chopper)ObjectManager.GetObject("obj_Chopper_1");
-            chopper.Initialise((CameraX + 700) + ",700,Strafe");
+            Chopper chopper = BringOn<Chopper>("obj_Chopper_1", "700,Strafe");
             GameDriver.Frame();
             float x = chopper.ScreenPos.X;
             GameDriver.Frames(30);
