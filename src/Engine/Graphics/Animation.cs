@@ -114,9 +114,9 @@ namespace Engine.Graphics
                 // for example 64 wide at LoadScale 2 and Scale 1.5 gives 48. It becomes -1-based
                 // garbage if the frame index is out of range, since FrameWidth then returns -1.
                 if (m_sequence == null)
-                    return (int)((float)m_sprite.FrameWidth(m_curr_frame) / Renderer.LoadScale * m_scale);
+                    return (int)(m_sprite.FrameWidth(m_curr_frame) / Renderer.LoadScale * m_scale);
                 else
-                    return (int)((float)m_sequence[m_curr_sprite].FrameWidth(m_curr_frame) / Renderer.LoadScale * m_scale);
+                    return (int)(m_sequence[m_curr_sprite].FrameWidth(m_curr_frame) / Renderer.LoadScale * m_scale);
             }
         }
         /// <summary>
@@ -127,9 +127,9 @@ namespace Engine.Graphics
             get
             {
                 if (m_sequence == null)
-                    return (int)((float)m_sprite.FrameHeight(m_curr_frame) / Renderer.LoadScale * m_scale);
+                    return (int)(m_sprite.FrameHeight(m_curr_frame) / Renderer.LoadScale * m_scale);
                 else
-                    return (int)((float)m_sequence[m_curr_sprite].FrameHeight(m_curr_frame) / Renderer.LoadScale * m_scale);
+                    return (int)(m_sequence[m_curr_sprite].FrameHeight(m_curr_frame) / Renderer.LoadScale * m_scale);
             }
         }
 
@@ -246,7 +246,7 @@ namespace Engine.Graphics
             m_curr_frame = (m_modifier == Modifier.Reverse) ? m_sprite.FrameCount - 1 : 0;
         }
 
-        /// <summary>Gets/sets the AnimationTweak that this animation will run</summary>
+        /// <summary>Gets/sets the Modifier that this animation will run</summary>
         public Animation.Modifier ActiveModifier
         {
             get
@@ -266,7 +266,7 @@ namespace Engine.Graphics
         public void Step(GameTime gameTime)
         {
             // add time since last frame
-            m_last_frame_change += ((float)1 * Physics.Physics.GameSpeed);
+            m_last_frame_change += Physics.Physics.GameSpeed;
 
             // if in a sequence, set frame delay each frame
             if (m_sequence != null && m_sprite_sequence_delays != null)

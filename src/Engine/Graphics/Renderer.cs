@@ -88,11 +88,11 @@ namespace Engine.Graphics
 
 
             // Calculate positional offset
-            Vector2 getPos = -1f * Lists.CameraManager.m_active.m_location + m_offset + m_screen_shake;
+            Vector2 translation = -1f * Lists.CameraManager.m_active.m_location + m_offset + m_screen_shake;
             // The camera translation is the negated camera location plus offset and shake,
             // multiplied by Scale and floored to whole pixels so sprites do not shimmer between
             // pixels.
-            Matrix camMatrix = Matrix.CreateTranslation((float)(Math.Floor((double)(getPos.X * Scale))), (float)(Math.Floor((double)(getPos.Y * Scale))), 0);
+            Matrix camMatrix = Matrix.CreateTranslation((float)(Math.Floor(translation.X * Scale)), (float)(Math.Floor(translation.Y * Scale)), 0);
 
             if (m_need_clean)
             {
@@ -106,7 +106,6 @@ namespace Engine.Graphics
             if (ObjectManager.Background != null)
                 ObjectManager.Background.Draw(spriteBatch, gameTime);
 
-            i = 0;
             while (i < ObjectManager.Objects.Count)
             {
                 ObjectManager.Objects[i].Draw(spriteBatch, gameTime);
@@ -118,7 +117,6 @@ namespace Engine.Graphics
                 ObjectManager.Foreground.Draw(spriteBatch, gameTime);
 
             int j = 0;
-            j = 0;
             while (j < GuiManager.Count)
             {
                 Objects.GUI g = GuiManager.Get(j);

@@ -43,7 +43,7 @@ namespace Engine.Graphics
         /// Defines a method for storing the individual frames of a sprite:
         /// Frames - One texture per entry in m_frames
         /// Raw - One texture and multiple entries in m_regions
-        /// XML - XParametric markup defining animation frames in a texture atlas
+        /// XML - XML markup defining animation frames in a texture atlas
         /// </summary>
         public enum SpriteType { Frames = 0, Raw, XML};
         protected SpriteType m_type = SpriteType.XML;
@@ -62,7 +62,6 @@ namespace Engine.Graphics
             m_name = Name;
 
             m_regions = new List<Rectangle>();
-            float scale2 = Renderer.LoadScale;
             // Each child element is one frame, in document order; x, y, w and h are required and a
             // missing one throws.
             foreach (XElement e in SpriteNode.Elements())
@@ -129,20 +128,14 @@ namespace Engine.Graphics
             if (Index < 0 || Index > m_frame_count - 1)
                 return -1;
 
-            int val = 0;
-            val = (int)(m_dimensions[Index].X);
-
-            return val;
+            return (int)(m_dimensions[Index].X);
         }
         public int FrameHeight(int Index)
         {
             if (Index < 0 || Index > m_frame_count - 1)
                 return -1;
 
-            int val = 0;
-            val = (int)(m_dimensions[Index].Y);
-
-            return val;
+            return (int)(m_dimensions[Index].Y);
         }
 
         /// <summary>
@@ -150,10 +143,7 @@ namespace Engine.Graphics
         /// </summary>
         public Rectangle Regions(int Index)
         {
-            Rectangle val = new Rectangle();
-            val = m_regions[Index];
-
-            return val;
+            return m_regions[Index];
         }
 
 

@@ -144,7 +144,6 @@ namespace Engine.Graphics
 
             float renderScale = Renderer.RenderScale;
             float scale = Renderer.Scale;
-            float scale3 = Renderer.LoadScale;
 
             // determine where we want to draw
             Vector2 loc = m_game_pos;
