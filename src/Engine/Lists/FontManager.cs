@@ -81,11 +81,11 @@ namespace Engine.Lists
         /// <summary>
         /// Does this list contain a Font by string
         /// </summary>
-        /// <param name="SpriteName"></param>
+        /// <param name="Name"></param>
         /// <returns></returns>
-        public static bool Contains(string SpriteName)
+        public static bool Contains(string Name)
         {
-            return m_fonts.ContainsKey(SpriteName) && m_fonts[SpriteName] != null;
+            return m_fonts.ContainsKey(Name) && m_fonts[Name] != null;
         }
 
         /// <summary>

@@ -117,7 +117,7 @@ namespace Engine.Lists
             if (Index >= 0 && Index < m_guis.Count)
             {
                 // Out-of-range indexes return null instead of throwing.
-                return (GUI)m_guis[Index];
+                return m_guis[Index];
             }
             return null;
         }

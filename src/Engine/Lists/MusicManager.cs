@@ -68,12 +68,12 @@ namespace Engine.Lists
         /// <summary>
         /// Does this list contain a Song by string
         /// </summary>
-        /// <param name="SpriteName"></param>
+        /// <param name="Name"></param>
         /// <returns></returns>
-        public static bool Contains(string SpriteName)
+        public static bool Contains(string Name)
         {
             // True only if the name exists with a non-null value.
-            return m_songs.ContainsKey(SpriteName) && m_songs[SpriteName] != null;
+            return m_songs.ContainsKey(Name) && m_songs[Name] != null;
         }
 
         /// <summary>

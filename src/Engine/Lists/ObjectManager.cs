@@ -56,7 +56,7 @@ namespace Engine.Lists
                     return -1;
                 }
 
-                GameObject stored_obj = (GameObject)m_objects[i];
+                GameObject stored_obj = m_objects[i];
 
                 //we are not allowing duplicate named objects.
                 if (Obj.Name == stored_obj.Name && !m_to_remove.Contains(stored_obj))
@@ -102,8 +102,8 @@ namespace Engine.Lists
                 Obj.Dispose();
 
                 //remove
-                m_to_add.Remove((GameObject)Obj);
-                m_to_remove.Add((GameObject)Obj);
+                m_to_add.Remove(Obj);
+                m_to_remove.Add(Obj);
 
                 return 1;
             }
@@ -137,7 +137,7 @@ namespace Engine.Lists
             {
                 // Live objects are searched before pending adds, so a live object wins over a
                 // queued one with the same name.
-                GameObject obj = (GameObject)m_objects[i];
+                GameObject obj = m_objects[i];
                 if (obj.Name == Name)
                 {
                     return obj;
@@ -146,7 +146,7 @@ namespace Engine.Lists
 
             for (int i = 0; i < m_to_add.Count; i++)
             {
-                GameObject obj = (GameObject)m_to_add[i];
+                GameObject obj = m_to_add[i];
                 if (obj.Name == Name)
                 {
                     return obj;
@@ -240,7 +240,7 @@ namespace Engine.Lists
             //call step on all game objects
             for (int i = 0; i < m_objects.Count; i++)
             {
-                GameObject obj = (GameObject)m_objects[i];
+                GameObject obj = m_objects[i];
                 if (obj.Enabled)
                 {
                     obj.Step(gameTime);
@@ -250,7 +250,7 @@ namespace Engine.Lists
             //update collisions
             for (int i = 0; i < m_actors.Count; i++)
             {
-                Actor act = (Actor)m_actors[i];
+                Actor act = m_actors[i];
                 if (act.Enabled && act.m_get_collisions)
                 {
                     // Every actor is tested against the whole actor list, itself included.
@@ -260,7 +260,7 @@ namespace Engine.Lists
 
             for (int i = 0; i < m_actors.Count; i++)
             {
-                Actor act = (Actor)m_actors[i];
+                Actor act = m_actors[i];
                 if (act.Enabled)
                 {
                     act.DoCollisions();

@@ -79,11 +79,11 @@ namespace Engine.Lists
         /// <summary>
         /// Does this list contain a Sound by string
         /// </summary>
-        /// <param name="SpriteName"></param>
+        /// <param name="Name"></param>
         /// <returns></returns>
-        public static bool Contains(string SpriteName)
+        public static bool Contains(string Name)
         {
-            return m_sounds.ContainsKey(SpriteName) && m_sounds[SpriteName] != null;
+            return m_sounds.ContainsKey(Name) && m_sounds[Name] != null;
         }
 
         /// <summary>

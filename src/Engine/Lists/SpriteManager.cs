@@ -51,13 +51,13 @@ namespace Engine.Lists
             XElement sheet = doc.Element("TextureAtlas");
             foreach (XElement elem in sheet.Elements("animation"))
             {
-                string ia = elem.Attribute("n").Value;
-                Sprite sprite = new Sprite(ia, elem, texture);
+                string animation_name = elem.Attribute("n").Value;
+                Sprite sprite = new Sprite(animation_name, elem, texture);
                 if (sprite.FrameCount > 0)
                 {
-                    m_sprites[ia] = sprite;
+                    m_sprites[animation_name] = sprite;
                 }
-                output.Add(ia);
+                output.Add(animation_name);
             }
 
             return output.ToArray();
@@ -77,8 +77,8 @@ namespace Engine.Lists
             XElement sheet = doc.Element("TextureAtlas");
             foreach (XElement elem in sheet.Elements("animation"))
             {
-                string ia = elem.Attribute("n").Value;
-                SpriteManager.Remove(ia);
+                string animation_name = elem.Attribute("n").Value;
+                SpriteManager.Remove(animation_name);
             }  
         }
        

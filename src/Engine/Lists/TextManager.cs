@@ -74,11 +74,11 @@ namespace Engine.Lists
         /// <summary>
         /// Does the List contain this instance of object?
         /// </summary>
-        /// <param name="SpriteName">The name of the object to check for presence of.</param>
+        /// <param name="Name">The name of the object to check for presence of.</param>
         /// <returns>Whether or not the object was found.</returns>
-        public static bool Contains(string SpriteName)
+        public static bool Contains(string Name)
         {
-            return m_text_items.ContainsKey(SpriteName);
+            return m_text_items.ContainsKey(Name);
         }
 
         /// <summary>
