@@ -229,8 +229,8 @@ namespace Engine.Objects
                 if (m_layers[i].Enabled)
                 {
                     Layer current_layer = m_layers[i];
-                    float width = current_layer.MainAnimation.Width * 1.0f;
-                    float height = current_layer.MainAnimation.Height * 1.0f;
+                    float width = current_layer.MainAnimation.Width;
+                    float height = current_layer.MainAnimation.Height;
                     //this should never go negative
                     Vector2 curr_pos = Vector2.Zero;
                     Rectangle sourceRect = current_layer.MainAnimation.Sprite.Regions(current_layer.MainAnimation.CurrentFrame);
@@ -244,11 +244,11 @@ namespace Engine.Objects
                     // position.
                     if (((int)current_layer.MainAnimation.Flip & (int)SpriteEffects.FlipHorizontally) == 1)
                     {
-                        trim_off.X = (1 * current_layer.MainAnimation.Width) * loadScale - trim_off.X - sourceRect.Width;
+                        trim_off.X = current_layer.MainAnimation.Width * loadScale - trim_off.X - sourceRect.Width;
                     }
                     if (((int)current_layer.MainAnimation.Flip & (int)SpriteEffects.FlipVertically) == 2)
                     {
-                        trim_off.Y = (1 * current_layer.MainAnimation.Height) * loadScale - trim_off.Y - sourceRect.Height;
+                        trim_off.Y = current_layer.MainAnimation.Height * loadScale - trim_off.Y - sourceRect.Height;
                     }
 
                     curr_pos.Y = current_layer.StartPos.Y;
@@ -268,15 +268,15 @@ namespace Engine.Objects
                             drawPos.X = (float)Math.Round(drawPos.X) + Renderer.Offset.X;
                             drawPos.Y = (float)Math.Round(drawPos.Y);
                             drawPos = drawPos * scale;
-                            float rendScale_b = 0.0f;
+                            float extra_scale = 0.0f;
                             // When scale is not 1, a small extra scale of RenderScale/100 is added
                             // to the draw scale.
-                            if (scale != 1.0f) { rendScale_b = Renderer.RenderScale/100f; };
-                            Sprites.Draw(current_layer.MainAnimation.Sprite.Sheet, drawPos, current_layer.MainAnimation.Sprite.Regions(current_layer.MainAnimation.CurrentFrame), color, 0.0f, Vector2.Zero, rendScale + rendScale_b, current_layer.MainAnimation.Flip, current_layer.Depth);
+                            if (scale != 1.0f) { extra_scale = Renderer.RenderScale/100f; };
+                            Sprites.Draw(current_layer.MainAnimation.Sprite.Sheet, drawPos, current_layer.MainAnimation.Sprite.Regions(current_layer.MainAnimation.CurrentFrame), color, 0.0f, Vector2.Zero, rendScale + extra_scale, current_layer.MainAnimation.Flip, current_layer.Depth);
 
                             // This named layer steps 9 more units per tile when the extra scale is
                             // in use.
-                            if ((rendScale_b != 0.0f)&&(current_layer.MainAnimation.Sprite.Name == "bkg_Mist"))
+                            if ((extra_scale != 0.0f)&&(current_layer.MainAnimation.Sprite.Name == "bkg_Mist"))
                             {
                                 if (m_isforeground)
                                 {
@@ -291,9 +291,9 @@ namespace Engine.Objects
                             // Tiles advance by image size plus Location and Offset, so these also
                             // set the gap between repeats.
                             curr_pos.X += (width + current_layer.Location.X + current_layer.Offset.X);
-                        }//end while lpos X
+                        }//end while curr_pos X
                         curr_pos.Y += (height + current_layer.Location.Y + current_layer.Offset.Y);
-                    }//end while lpos Y
+                    }//end while curr_pos Y
 
                 }//end if layer enabled
             }//end for

@@ -46,7 +46,7 @@ namespace Engine.Objects
         /// Builds the menu from an asset path. A null path gives an empty GUI. Element names must
         /// be unique across icons, buttons and text, or Dictionary.Add throws here.
         /// </summary>
-        public GUI( string LevelDataUri )
+        public GUI( string GuiDataUri )
         {
             // If the collections cannot be created, the object is left unusable and unconfigured.
             if( !construct() ) return;
@@ -56,7 +56,7 @@ namespace Engine.Objects
             m_max_nav_row = 1;
             m_selected_button = 0;
 
-            m_data_source = LevelDataUri;
+            m_data_source = GuiDataUri;
             if( m_data_source != null )
                 LoadFromStream( m_data_source );
 
@@ -142,11 +142,11 @@ namespace Engine.Objects
             {
                 // Rows-per-page stride for up/down moves. The division is integer before Ceiling,
                 // so it truncates: 7 ids (max 6) over 2 rows gives 7/2 = 3, not 4.
-                int ypt = (int)Math.Ceiling( (float)( ( m_max_nav_id + 1 ) / m_max_nav_row ) );
+                int row_stride = (int)Math.Ceiling( (float)( ( m_max_nav_id + 1 ) / m_max_nav_row ) );
                 // An odd stride other than 1 is bumped to the next even number, so 3 becomes 4
                 // while a stride of 1 stays 1.
-                if( ypt != 1 && (ypt % 2) != 0 )
-                    ypt++;
+                if( row_stride != 1 && (row_stride % 2) != 0 )
+                    row_stride++;
 
                 GamePadThumbSticks sticks = Device.GetSticks();
                 int change = 0;
@@ -154,8 +154,8 @@ namespace Engine.Objects
                 // call. Stick values within ±0.3 count as no input.
                 if( Device.IsButtonDown( Buttons.DPadLeft )                     || sticks.Left.X < -0.3f )  change = -1;
                 else if( Device.IsButtonDown( Buttons.DPadRight )               || sticks.Left.X > 0.3f )   change = 1;
-                else if( Device.IsButtonDown( Buttons.DPadUp )                  || sticks.Left.Y < -0.3f )  change = -ypt;
-                else if( Device.IsButtonDown( Buttons.DPadDown )                || sticks.Left.Y > 0.3f )   change = ypt;
+                else if( Device.IsButtonDown( Buttons.DPadUp )                  || sticks.Left.Y < -0.3f )  change = -row_stride;
+                else if( Device.IsButtonDown( Buttons.DPadDown )                || sticks.Left.Y > 0.3f )   change = row_stride;
 
                 // Releasing all directions clears the wait, so the next press moves at once
                 // instead of waiting out the repeat delay.
@@ -208,22 +208,12 @@ namespace Engine.Objects
                         else                                            button.Leave();
 
                         // A button counts as pressed either through its own mapped gamepad button
-                        // or through A while it is selected. (Buttons)0 means no mapping.
-                        if( ( button.MappedButton != (Buttons)0 && Device.IsButtonDown( button.MappedButton ) ) ||
+                        // or through A while it is selected. Buttons.None means no mapping.
+                        if( ( button.MappedButton != Buttons.None && Device.IsButtonDown( button.MappedButton ) ) ||
                             ( m_selected_button == button.NavIndex && Device.IsButtonDown( Buttons.A ) ) )
                             pressed = true;
                         else
                             pressed = false;
-
-                        // These values are computed but not used below.
-                        Vector2 btn_pos = button.Location;
-                        float width = button.m_button_width;
-                        float height = button.m_button_height;
-                        if( button.CurrentAnimation.Positioning == Animation.AnimationPositioning.Center )
-                        {
-                            btn_pos.X -= ( width / 2 );
-                            btn_pos.Y -= ( height / 2 );
-                        }
 
                         if( pressed )
                         {
@@ -291,9 +281,9 @@ namespace Engine.Objects
         /// Reads the XML layout from the content files. A missing root "gui" element or its "name"
         /// attribute throws out of here and out of the constructor.
         /// </summary>
-        protected bool LoadFromStream( string LevelDataUri )
+        protected bool LoadFromStream( string GuiDataUri )
         {
-            XDocument   doc     = XDocument.Load( TitleContainer.OpenStream( LevelDataUri ) );
+            XDocument   doc     = XDocument.Load( TitleContainer.OpenStream( GuiDataUri ) );
 
             LoadProperties( doc );
             // Direct children of gui are loaded first, then the elements and background sections.
@@ -374,11 +364,11 @@ namespace Engine.Objects
                                    icon.CurrentAnimation.SetSprite( Lists.SpriteManager.Get( icon_Animation ) );
                                    icon.CurrentAnimation.OnFinish = Animation.Finish.Repeat;
 
-                            try     { int icon_AnimationSpeed = (int) int.Parse( Node.Attribute( "animation_speed" ).Value ); icon.CurrentAnimation.FrameDelay = icon_AnimationSpeed; }
+                            try     { int icon_AnimationSpeed = int.Parse( Node.Attribute( "animation_speed" ).Value ); icon.CurrentAnimation.FrameDelay = icon_AnimationSpeed; }
                             catch { }
-                            try     { int icon_Layer = (int) int.Parse( Node.Attribute( "layer" ).Value ); icon.CurrentAnimation.Layer = icon_Layer; }
+                            try     { int icon_Layer = int.Parse( Node.Attribute( "layer" ).Value ); icon.CurrentAnimation.Layer = icon_Layer; }
                             catch   { icon.CurrentAnimation.Layer = 10; }
-                            try     { byte icon_alpha = (byte) byte.Parse( Node.Attribute( "alpha" ).Value ); icon.CurrentAnimation.SetAlpha( icon_alpha ); }
+                            try     { byte icon_alpha = byte.Parse( Node.Attribute( "alpha" ).Value ); icon.CurrentAnimation.SetAlpha( icon_alpha ); }
                             catch { }
                         }
                         catch { }
@@ -428,7 +418,7 @@ namespace Engine.Objects
                         int nav_index = -1;
                         try
                         {
-                            nav_index = (int) int.Parse( Node.Attribute( "nav_index" ).Value );
+                            nav_index = int.Parse( Node.Attribute( "nav_index" ).Value );
 
                             CheckMaxNavID( nav_index );
                         }
@@ -437,13 +427,13 @@ namespace Engine.Objects
                         int nav_row = 1;
                         try
                         {
-                            nav_row = (int) int.Parse( Node.Attribute( "nav_row" ).Value );
+                            nav_row = int.Parse( Node.Attribute( "nav_row" ).Value );
                             CheckMaxNavRow( nav_row );
                         }
                         catch { }
 
                         // pressed state
-                        XElement    Tmp_PressedState    = Node.Element( "pressed" );
+                        XElement    btn_PressedState    = Node.Element( "pressed" );
                         XElement    btn_SelectedState   = Node.Element( "selected" );
 
                         float   btn_ScaleP              = 1.0f;
@@ -461,15 +451,15 @@ namespace Engine.Objects
                         float   btn_XP                  = -1;
                         float   btn_YP                  = -1;
 
-                        try     { btn_XP        = float.Parse( Tmp_PressedState.Attribute( "x" ).Value ); }
+                        try     { btn_XP        = float.Parse( btn_PressedState.Attribute( "x" ).Value ); }
                         catch { }
-                        try     { btn_YP        = float.Parse( Tmp_PressedState.Attribute( "y" ).Value ); }
+                        try     { btn_YP        = float.Parse( btn_PressedState.Attribute( "y" ).Value ); }
                         catch { }
-                        try     { btn_ScaleP    = float.Parse( Tmp_PressedState.Attribute( "scale" ).Value ); }
+                        try     { btn_ScaleP    = float.Parse( btn_PressedState.Attribute( "scale" ).Value ); }
                         catch { }
-                        try     { btn_SpriteP   = Lists.SpriteManager.Get( Tmp_PressedState.Attribute( "animation" ).Value ); }
+                        try     { btn_SpriteP   = Lists.SpriteManager.Get( btn_PressedState.Attribute( "animation" ).Value ); }
                         catch { }
-                        try     { btn_AnimP     = Tmp_PressedState.Attribute( "animation_state" ).Value; }
+                        try     { btn_AnimP     = btn_PressedState.Attribute( "animation_state" ).Value; }
                         catch { }
                         try     { btn_SpriteS   = Lists.SpriteManager.Get( btn_SelectedState.Attribute( "animation" ).Value ); }
                         catch { }
@@ -504,10 +494,10 @@ namespace Engine.Objects
                             XAttribute sound        = Node.Attribute( "sound" );
                             // Only the exact string "true" enables sound; any other value, such as
                             // "True", disables it.
-                            if( sound != null )     btn.Sound = sound.Value == "true" ? true : false;
+                            if( sound != null )     btn.Sound = sound.Value == "true";
                         }
                         catch { }
-                        try     { int btn_Layer = (int) int.Parse( Node.Attribute( "layer" ).Value ); btn.CurrentAnimation.Layer = btn_Layer; }
+                        try     { int btn_Layer = int.Parse( Node.Attribute( "layer" ).Value ); btn.CurrentAnimation.Layer = btn_Layer; }
                         catch   { btn.CurrentAnimation.Layer = 20; }
                         try
                         {
@@ -522,7 +512,7 @@ namespace Engine.Objects
                         }
                         catch { } // no flip attribute
 
-                        try     { byte btn_alpha = (byte) byte.Parse( Node.Attribute( "alpha" ).Value ); btn.CurrentAnimation.SetAlpha( btn_alpha ); }
+                        try     { byte btn_alpha = byte.Parse( Node.Attribute( "alpha" ).Value ); btn.CurrentAnimation.SetAlpha( btn_alpha ); }
                         catch { }
 
                             m_buttons.Add( btn );
@@ -532,7 +522,7 @@ namespace Engine.Objects
                 case "text":
                     try
                     {
-                        String  text                = Node.Attribute( "name" ).Value;
+                        String  text_Name           = Node.Attribute( "name" ).Value;
                         string  text_value          = "";
                         
                         SpriteFont   text_font      = Lists.FontManager.Get( Node.Attribute( "font" ).Value );
@@ -541,7 +531,7 @@ namespace Engine.Objects
 
                         // The font is required; if it is not found, parsing still continues with
                         // whatever the font manager returns.
-                        Text text_obj               = new Text( text_font, text, 0 );
+                        Text text_obj               = new Text( text_font, text_Name, 0 );
                         
                         text_obj.Positioning        = GameObject.ObjectPositioning.Absolute;
                         text_obj.SetValue( text_value );
@@ -557,7 +547,7 @@ namespace Engine.Objects
                                 case "Black":       text_obj.SetColour( 0, 0, 0 );      break;
                                 default:                                                break;
                             }
-                            try          { byte btn_alpha = (byte) byte.Parse( Node.Attribute( "alpha" ).Value ); text_obj.CurrentAnimation.SetAlpha( btn_alpha ); }
+                            try          { byte text_alpha = byte.Parse( Node.Attribute( "alpha" ).Value ); text_obj.CurrentAnimation.SetAlpha( text_alpha ); }
                             catch { }
                         }
                         catch { }
@@ -573,7 +563,7 @@ namespace Engine.Objects
                         try     { float text_scale  = float.Parse( Node.Attribute( "scale" ).Value ); text_obj.CurrentAnimation.Scale = text_scale; }
                         catch { }
 
-                        try     { int text_layer = (int) int.Parse( Node.Attribute( "layer" ).Value ); text_obj.CurrentAnimation.Layer = text_layer; }
+                        try     { int text_layer = int.Parse( Node.Attribute( "layer" ).Value ); text_obj.CurrentAnimation.Layer = text_layer; }
                         catch   { text_obj.CurrentAnimation.Layer = 30; }
 
                         m_text.Add( text_obj );
@@ -602,8 +592,8 @@ namespace Engine.Objects
                         float   bkgrd_Sy        = float.Parse( Node.Attribute( "scroll_y" ).Value );
                         // Every layer attribute is required. A missing one drops the whole layer;
                         // flip and animation are optional.
-                        bool    bkgrd_TileX     = Node.Attribute( "tile_x" ).Value == "true" ? true : false;
-                        bool    bkgrd_TileY     = Node.Attribute( "tile_y" ).Value == "true" ? true : false;
+                        bool    bkgrd_TileX     = Node.Attribute( "tile_x" ).Value == "true";
+                        bool    bkgrd_TileY     = Node.Attribute( "tile_y" ).Value == "true";
                         float   bkgrd_Depth     = float.Parse( Node.Attribute( "depth" ).Value );
 
                         int     layerIndex      = m_background.AddLayer( Lists.SpriteManager.Get( bkgrd_Sprite ), new Vector2( bkgrd_X, bkgrd_Y ), new Vector2( bkgrd_Ox, bkgrd_Oy ), new Vector2( bkgrd_Sx, bkgrd_Sy ), bkgrd_TileX, bkgrd_TileY, bkgrd_Depth );

@@ -118,9 +118,8 @@ namespace Engine.Objects
                 return;
 
             // determine draw position values
-            float scale = Renderer.Scale;
-            float scale2 = Renderer.RenderScale;
-            float scale3 = Renderer.LoadScale;
+            float render_scale = Renderer.RenderScale;
+            float load_scale = Renderer.LoadScale;
             // The region is taken for the current frame of Sprite, which is the active sequence
             // sprite when one is playing.
             Rectangle regions = m_animation.Sprite.Regions(m_animation.CurrentFrame);
@@ -130,45 +129,45 @@ namespace Engine.Objects
             // Mirroring moves the trim offset to the opposite side of the full frame: a 64-wide
             // frame with a 40-wide region at oX 4 draws at 20 when flipped.
             if ((CurrentAnimation.Flip & SpriteEffects.FlipHorizontally) == SpriteEffects.FlipHorizontally)
-                offset.X = (CurrentAnimation.Width * scale3 - offset.X - regions.Width);
+                offset.X = (CurrentAnimation.Width * load_scale - offset.X - regions.Width);
             if ((CurrentAnimation.Flip & SpriteEffects.FlipVertically) == SpriteEffects.FlipVertically)
-                offset.Y = (CurrentAnimation.Height * scale3 - offset.Y - regions.Height);
+                offset.Y = (CurrentAnimation.Height * load_scale - offset.Y - regions.Height);
 
             // take scale and rotation values from the current frame
-            float ScaleX = m_animation.Scale;
+            float scale = m_animation.Scale;
             float fRotation = m_animation.Rotation;
             
             // determine where we want to rotate our drawing on
             Vector2 pivot = m_animation.Pivot;
-            pivot *= scale3;
+            pivot *= load_scale;
             // While rotated, the pivot is moved back by the trim offset so rotation turns about
             // the same point of the full frame whatever was trimmed.
             if (pivot != Vector2.Zero && fRotation != 0)
                 pivot -= offset;
 
             // translate the drawing to it's object co-ordinates
-            offset *= ScaleX;
-            Vector2 loc = m_game_pos * scale3;
+            offset *= scale;
+            Vector2 loc = m_game_pos * load_scale;
             Vector2.Add(ref offset, ref loc, out offset);
             Vector2.Add(ref offset, ref pivot, out offset);
            
             // Move the drawing to be absolutely positioned (e.t. relative to View position)
             if (m_positioning == ObjectPositioning.Absolute)
             {
-                Vector2 cam = CameraManager.m_active.m_location * scale3;
+                Vector2 cam = CameraManager.m_active.m_location * load_scale;
                 Vector2.Add(ref offset, ref cam, out offset);
             }
 
             // Shift the drawing to also be centered
             if (CurrentAnimation.Positioning == Animation.AnimationPositioning.Center)
             {
-                offset.X = offset.X - CurrentAnimation.Width * scale3 / 2;
-                offset.Y = offset.Y - CurrentAnimation.Height * scale3 / 2;
+                offset.X = offset.X - CurrentAnimation.Width * load_scale / 2;
+                offset.Y = offset.Y - CurrentAnimation.Height * load_scale / 2;
             }
 
             // finally scale the whole thing to the monitor size
-            offset *= scale2;
-            float ScaleX2 = ScaleX * scale2;
+            offset *= render_scale;
+            float draw_scale = scale * render_scale;
 
             // Resolve alpha and colour from Renderer and CurrentAnimation
             byte prevColorAlpha = m_animation.Tint.A;
@@ -178,7 +177,7 @@ namespace Engine.Objects
 
             // Width and Height are in untrimmed frame size, so the layer value from the animation
             // decides draw depth.
-            Sprites.Draw(m_animation.Sprite.Sheet, offset, regions, drawColor, fRotation, pivot, ScaleX2, CurrentAnimation.Flip, CurrentAnimation.m_draw_layer);
+            Sprites.Draw(m_animation.Sprite.Sheet, offset, regions, drawColor, fRotation, pivot, draw_scale, CurrentAnimation.Flip, CurrentAnimation.m_draw_layer);
         }
         #endregion
         #region accessors
@@ -229,7 +228,7 @@ namespace Engine.Objects
             {
                 // return center of rendered frame if applicable
                 if (CurrentAnimation.Sprite != null)
-                    return new Vector2(m_game_pos.X + (int)(CurrentAnimation.Width / 2), m_game_pos.Y + (int)(CurrentAnimation.Height / 2));
+                    return new Vector2(m_game_pos.X + CurrentAnimation.Width / 2, m_game_pos.Y + CurrentAnimation.Height / 2);
 
                 // otherwise, return the same as Location
                 return m_game_pos;
@@ -238,7 +237,7 @@ namespace Engine.Objects
             {
                 // set drawing co-ordinates to new center if applicable
                 if (CurrentAnimation.Sprite != null)
-                    m_game_pos = value - new Vector2((int)(CurrentAnimation.Width / 2), (int)(CurrentAnimation.Height / 2));
+                    m_game_pos = value - new Vector2(CurrentAnimation.Width / 2, CurrentAnimation.Height / 2);
                 else
                     m_game_pos = value;
             }
@@ -251,8 +250,8 @@ namespace Engine.Objects
             {
                 // Enabling or disabling cascades through every child and their children.
                 m_enabled = value;
-                foreach (GameObject object1 in m_children)
-                    object1.Enabled = value;
+                foreach (GameObject child in m_children)
+                    child.Enabled = value;
             }
         }
 

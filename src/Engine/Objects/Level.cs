@@ -509,8 +509,8 @@ namespace Engine.Objects
                             layer_offset_y = float.Parse( Node.Attribute( "offset_y" ).Value );
                             layer_scroll_x = float.Parse( Node.Attribute( "scroll_x" ).Value );
                             layer_scroll_y = float.Parse( Node.Attribute( "scroll_y" ).Value );
-                            layer_tile_x = ((Node.Attribute("tile_x").Value=="true")?true:false);
-                            layer_tile_y = ((Node.Attribute("tile_y").Value=="true")?true:false);
+                            layer_tile_x = Node.Attribute("tile_x").Value == "true";
+                            layer_tile_y = Node.Attribute("tile_y").Value == "true";
                             layer_depth = float.Parse( Node.Attribute( "depth" ).Value );
                             
                             // Layers under any parent other than background go to the foreground.
