@@ -2,8 +2,6 @@ using Microsoft.Xna.Framework;
 using Engine.Lists;
 using Engine.Utilities;
 
-using XnaGame = Microsoft.Xna.Framework.Game;
-
 namespace Engine
 {
     /// <summary> Provides access to the program </summary>

@@ -194,7 +194,7 @@ namespace Engine.Input
         public bool IsControlIssued(string Control)
         {
             // A null control throws here.
-            string con_name = ((string)Control).ToString();
+            string con_name = Control.ToString();
 
             //at this point, not valid or found in control mappings, so fail
             bool found = false;
@@ -268,7 +268,7 @@ namespace Engine.Input
         public bool WasControlIssued(string Control)
         {
             // A null control throws here.
-            string con_name = ((string)Control).ToString();
+            string con_name = Control.ToString();
 
             //at this point, not valid or found in control mappings, so fail
             bool found = false;
@@ -278,7 +278,7 @@ namespace Engine.Input
             if (m_gamepad_button_mapping.ContainsKey(con_name))
                 found = WasButtonPressed(m_gamepad_button_mapping[con_name]);
 
-            if (!found && !found && m_mouse_button_mapping.ContainsKey(con_name))
+            if (!found && m_mouse_button_mapping.ContainsKey(con_name))
             {
                 if (m_mouse_button_mapping[con_name] == MouseButtons.LeftButton)
                 {
@@ -363,9 +363,9 @@ namespace Engine.Input
             // 320.
             Point position;
             MouseState ms = Mouse.GetState();
-            position = new Point(ms.X, Mouse.GetState().Y);
-            position.X = (int)((float)position.X / Renderer.Scale);
-            position.Y = (int)((float)position.Y / Renderer.Scale);
+            position = new Point(ms.X, ms.Y);
+            position.X = (int)(position.X / Renderer.Scale);
+            position.Y = (int)(position.Y / Renderer.Scale);
             return position;
         }
 
@@ -426,13 +426,12 @@ namespace Engine.Input
             Location = Point.Zero;
 
             Vector2 ofs = Renderer.Offset;
-            float scale = Renderer.Scale;
 
             Location = GetMousePosition();
             // GetMousePosition already divides by scale, so only the offset is taken off here.
             // Example: at scale 2 with offset X 10, raw X 800 gives 800/2 - 10 = 390.
-            Location.X = (int)((float)Location.X - ofs.X);
-            Location.Y = (int)((float)Location.Y - ofs.Y);
+            Location.X = (int)(Location.X - ofs.X);
+            Location.Y = (int)(Location.Y - ofs.Y);
 
             if (IsLeftMouseButtonDown())
             {
