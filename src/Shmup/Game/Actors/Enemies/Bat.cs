@@ -37,7 +37,7 @@ namespace Shmup.Game.Actors.Enemies
         /// </summary>
         private static int sm_bat_count = 0;
         
-        protected Direction m_direction_left;
+        protected Direction m_facing;
 
         protected SoundEffect m_screech;
 
@@ -95,7 +95,7 @@ namespace Shmup.Game.Actors.Enemies
                         // let the scroll carry them.
                         m_speed.X = 5.0f;
 
-                        if (m_direction_left == Direction.Right)
+                        if (m_facing == Direction.Right)
                             m_speed.X += VariableSettings.ScrollSpeed;
                         else
                             m_speed.X = 0;
@@ -122,7 +122,7 @@ namespace Shmup.Game.Actors.Enemies
 
                             // While blasting, the bat matches the scroll speed in its own
                             // direction.
-                            if (m_direction_left == Direction.Right)
+                            if (m_facing == Direction.Right)
                                 m_speed.X = VariableSettings.ScrollSpeed;
                             else
                                 m_speed.X = -VariableSettings.ScrollSpeed;
@@ -174,7 +174,7 @@ namespace Shmup.Game.Actors.Enemies
 
             // Overrides the speed ParseInitParams set; same rule as after a blast.
             m_speed.X = 5.0f;
-            if (m_direction_left == Direction.Right)
+            if (m_facing == Direction.Right)
                 m_speed.X += VariableSettings.ScrollSpeed;
             else
                 m_speed.X = 0;
@@ -197,14 +197,14 @@ namespace Shmup.Game.Actors.Enemies
             m_direction.X = -1;
             m_speed.X = 6;
             CurrentAnimation.Flip = SpriteEffects.None;
-            m_direction_left = Direction.Left;
+            m_facing = Direction.Left;
 
             if (split.Length > 1 && split[1].Trim() == "Right")
             {
                 CurrentAnimation.Flip = SpriteEffects.FlipHorizontally;
                 m_direction.X = 1;
                 m_speed.X += VariableSettings.ScrollSpeed;
-                m_direction_left = Direction.Right;
+                m_facing = Direction.Right;
             }
 
             base.ParseInitParams(Params);

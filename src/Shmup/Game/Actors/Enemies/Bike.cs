@@ -75,9 +75,9 @@ namespace Shmup.Game.Actors.Enemies
         {
             // Only waits while still on screen: facing left it holds once ScreenPos.X drops below
             // 760, facing right once it rises above -145.
-            bool condition = (m_facing == 0 ? ScreenPos.X < 760 : ScreenPos.X > -145);
+            bool on_screen = (m_facing == 0 ? ScreenPos.X < 760 : ScreenPos.X > -145);
 
-            if (condition && !m_boost)
+            if (on_screen && !m_boost)
             {
                 m_speed.X = 0;
                 // Adding the camera delta keeps it fixed on screen while it waits.

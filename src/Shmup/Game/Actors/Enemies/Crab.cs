@@ -40,7 +40,7 @@ namespace Shmup.Game.Actors.Enemies
 
 		protected CrabBomb[] m_bombs;
 
-		protected Facing m_direction_left;
+		protected Facing m_facing;
 
 		protected SoundEffect m_walk_1;
 		protected SoundEffect m_walk_2;
@@ -213,7 +213,7 @@ namespace Shmup.Game.Actors.Enemies
 			else
 				CurrentAnimation.Flip = SpriteEffects.None;
 
-			m_direction_left = Facing.Left;
+			m_facing = Facing.Left;
 			if ( vars.Length > 2 && vars[ 2 ].Trim() == "Right" )
 			{
 				// The horizontal flip is OR'd in so it keeps any vertical flip already set.
@@ -222,7 +222,7 @@ namespace Shmup.Game.Actors.Enemies
 				// A right-walking crab adds the scroll speed so it still gains ground as the view
 				// moves.
 				m_speed.X += VariableSettings.ScrollSpeed;
-				m_direction_left = Facing.Right;
+				m_facing = Facing.Right;
 			}
 
 			base.ParseInitParams( Params );

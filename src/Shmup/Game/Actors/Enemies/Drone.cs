@@ -23,7 +23,7 @@ namespace Shmup.Game.Actors.Enemies
         protected int m_blast_delay;
         protected DroneBlast[] m_blast;
         protected enum Direction { Up, Down}
-        protected Direction m_direction_left;
+        protected Direction m_vertical_direction;
         protected Path m_path;
         protected Vector2 m_start_pos;
         protected Microsoft.Xna.Framework.Audio.SoundEffect m_shot;
@@ -186,12 +186,12 @@ namespace Shmup.Game.Actors.Enemies
             string[] strargs = Params.Split(',');
             m_start_pos.X = float.Parse(strargs[0]);
             m_start_pos.Y = float.Parse(strargs[1]);
-            m_direction_left = Direction.Up;
+            m_vertical_direction = Direction.Up;
             if (strargs.Length > 2 && strargs[2].Trim() == "Down")
             {
-                m_direction_left = Direction.Down;
+                m_vertical_direction = Direction.Down;
             }
-            if (m_direction_left == Direction.Up)
+            if (m_vertical_direction == Direction.Up)
             {
                 m_path.MirrorY = true;
             }

@@ -36,7 +36,7 @@ namespace Shmup.Game.Actors.Enemies
         protected Vector2 m_muzzle_flash_offset;
         protected GameObject m_jets;
         protected Vector2 m_jets_offset;
-        protected eDirection m_direction_left;  //Upward or downward preference for Imro
+        protected eDirection m_vertical_direction;  //Upward or downward preference for Imro
         protected Sprite[] m_fire_sequence;
 
         private SoundEffect m_sfx_blast;
@@ -228,13 +228,13 @@ namespace Shmup.Game.Actors.Enemies
             m_start_pos.Y = float.Parse(t[1]);
 
             //Default values
-            m_direction_left = eDirection.Up;
+            m_vertical_direction = eDirection.Up;
             m_direction.Y = -1;
             m_path.MirrorY = true;
 
             if (t.Length > 2 && t[2].Trim() == "Down")
             {
-                m_direction_left = eDirection.Down;
+                m_vertical_direction = eDirection.Down;
                 m_direction.Y = 1;
                 m_path.MirrorY = false;
             }

@@ -19,7 +19,7 @@ namespace Shmup.Game.Actors.Enemies
         protected static float sm_head_spin = MathHelper.ToRadians(35);
         protected static float sm_head_bob = MathHelper.ToRadians(2);
 
-        protected const float m_enemy_weight = 10;
+        protected const float m_head_offset_x = 10;
 
         protected Zombie m_owner;
         protected bool m_attached;
@@ -82,9 +82,8 @@ namespace Shmup.Game.Actors.Enemies
         {
             if (m_attached)
             {
-                // m_enemy_weight (10) is reused here as the head's X offset behind the body; 15 is
-                // the Y offset.
-                X = m_owner.X - m_enemy_weight;
+                // m_head_offset_x (10) is the head's X offset behind the body; 15 is the Y offset.
+                X = m_owner.X - m_head_offset_x;
                 Y = m_owner.Y + 15;
 
                 // The head bobs between 0 and 2 degrees, toggling every 200 ms.
@@ -124,7 +123,7 @@ namespace Shmup.Game.Actors.Enemies
         {
             m_attached = true;
             m_hit_box.Enabled = true;
-            X = m_owner.X - m_enemy_weight;
+            X = m_owner.X - m_head_offset_x;
             Y = m_owner.Y + 15;
 
             CurrentAnimation.CurrentFrame = 0;
