@@ -26,8 +26,8 @@ namespace Shmup.Game.Actors.Enemies
         /// Half of the 80-pixel block, so that position, hit box and surface all centre on the
         /// parsed point.
         /// </summary>
-        protected const int m_block_offset_x = -(int)(m_block_dim / 2);
-        protected const int m_block_offset_y = -(int)(m_block_dim / 2);
+        protected const int m_block_offset_x = -(m_block_dim / 2);
+        protected const int m_block_offset_y = -(m_block_dim / 2);
         static private int sm_brick_count = 0;
 
         protected Surface m_surface;

@@ -254,7 +254,7 @@ namespace Shmup.Game.Actors.Enemies
 
             //Optional parameters
             if (param.Length > 3)
-                m_drop = param[3].Trim() == "True" ? true : false;
+                m_drop = param[3].Trim() == "True";
 
             m_player_ref = (Player)ObjectManager.GetObject("obj_Player");
             m_current_wait = m_thrust_wait;

@@ -96,7 +96,7 @@ namespace Shmup.Game.Actors.Enemies
                 {
                     // A landing is only counted when the jump force has run out and the Punk was
                     // airborne, so a rising jump cannot trigger the land animation.
-                    if (m_force == Vector2.Zero && m_dissappear == false && Collision.Intersection.Y != 0 && m_in_air)
+                    if (m_force == Vector2.Zero && m_dissappear == false && m_in_air)
                     {
                         CurrentAnimation.SetSequence(m_land_animation, null);
                         m_jump_delay = 0;

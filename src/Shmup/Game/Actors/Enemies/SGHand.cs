@@ -464,7 +464,7 @@ namespace Shmup.Game.Actors.Enemies
                     }
                     m_smack.Y = m_game_pos.Y;
                     // Centres the smack vertically on the hand.
-                    m_smack.Y -= (int)(m_smack.CurrentAnimation.Height / 2);
+                    m_smack.Y -= m_smack.CurrentAnimation.Height / 2;
                     
                     m_smack.CurrentAnimation.Flip = CurrentAnimation.Flip;
                     m_smack.CurrentAnimation.Stop();
@@ -528,7 +528,7 @@ namespace Shmup.Game.Actors.Enemies
             LeaveMode();
 
             // The Head phases use a different entry, in which both hands drop from above to Y 0.
-            bool left_mode = (PMode == SoulGrinder.SGMode.Head1 || PMode == SoulGrinder.SGMode.Head2);
+            bool head_mode = (PMode == SoulGrinder.SGMode.Head1 || PMode == SoulGrinder.SGMode.Head2);
 
             // Switch mode
             switch (Mode)
@@ -550,7 +550,7 @@ namespace Shmup.Game.Actors.Enemies
                                 m_direction.Y = 1;
                                 CurrentAnimation.Flip = SpriteEffects.None;
                             }
-                            else if (left_mode)
+                            else if (head_mode)
                             {
                                 m_game_pos.X += 75;
                                 m_game_pos.Y = -340;
@@ -575,7 +575,7 @@ namespace Shmup.Game.Actors.Enemies
                         {
                             m_direction.X = 0;
 
-                            if (left_mode)
+                            if (head_mode)
                             {
                                 m_game_pos.X += 910;
                                 m_game_pos.Y = -340;

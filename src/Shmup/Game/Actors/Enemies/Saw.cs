@@ -181,7 +181,6 @@ namespace Shmup.Game.Actors.Enemies
                     tracks_needed = Math.Min(tracks_needed + 1, m_track.Length);
                     
                     int i = 0;
-                    tracks_created = 0;
                     while (i < tracks_needed)
                     {
                         if (m_destination.Y != m_start_pos.Y) //Vertical
@@ -191,16 +190,16 @@ namespace Shmup.Game.Actors.Enemies
                             {
                                 // Pieces are placed 80 apart, with a 39-unit offset that centres
                                 // each piece on its own section.
-                                m_track[i].Y = (float)(m_start_pos.Y + (i * distance_moved_for_track) + (distance_moved_for_track / 2 - 1));
+                                m_track[i].Y = m_start_pos.Y + (i * distance_moved_for_track) + (distance_moved_for_track / 2 - 1);
                             }
                             else
                             {
-                                m_track[i].Y = (float)(m_start_pos.Y - (i * distance_moved_for_track) + (distance_moved_for_track / 2 - 1));
+                                m_track[i].Y = m_start_pos.Y - (i * distance_moved_for_track) + (distance_moved_for_track / 2 - 1);
                             }
                         }
                         else //Horizontal
                         {
-                            m_track[i].Y = (float)(m_start_pos.Y + distance_moved_for_track / 2);
+                            m_track[i].Y = m_start_pos.Y + distance_moved_for_track / 2;
                         }
 
                         if (m_destination.X != m_start_pos.X) //horizontal
@@ -208,16 +207,16 @@ namespace Shmup.Game.Actors.Enemies
                             m_track[i].CurrentAnimation.Rotation = MathHelper.ToRadians(90);
                             if (m_destination.X > m_start_pos.X)
                             {
-                                m_track[i].X = (float)(m_start_pos.X + (i * distance_moved_for_track) + (distance_moved_for_track / 2 - 1));
+                                m_track[i].X = m_start_pos.X + (i * distance_moved_for_track) + (distance_moved_for_track / 2 - 1);
                             }
                             else
                             {
-                                m_track[i].X = (float)(m_start_pos.X - (i * distance_moved_for_track) + (distance_moved_for_track / 2 - 1));
+                                m_track[i].X = m_start_pos.X - (i * distance_moved_for_track) + (distance_moved_for_track / 2 - 1);
                             }
                         }
                         else //vertical
                         {
-                            m_track[i].X = (float)(m_start_pos.X + distance_moved_for_track / 2);
+                            m_track[i].X = m_start_pos.X + distance_moved_for_track / 2;
                         }
 
                         m_track[i].Enabled = true;

@@ -352,11 +352,11 @@ namespace Shmup.Game.Actors.Enemies
                     // In Hands1 the threshold is 1500. Health is clamped to it, so a heavy hit
                     // cannot skip the Head1 phase, and any hand state in this branch then sends
                     // the boss Leaving.
-                    bool aggressive = (m_health <= ((1 * (sm_max_health / 4)) * 3)); // Making Enemy Scary Once Low
+                    bool aggressive = (m_health <= ((sm_max_health / 4) * 3)); // Making Enemy Scary Once Low
 
                     if (aggressive)
                     {
-                        Health = ((1 * (sm_max_health / 4)) * 3);
+                        Health = ((sm_max_health / 4) * 3);
                     }
 
                     if (m_hands[1].Mode == SGHand.HandMode.None)
@@ -419,7 +419,7 @@ namespace Shmup.Game.Actors.Enemies
 
                     // Head1 ends at 1000 and Head2 ends at 0. Health is clamped to the limit for
                     // the same reason as in the hands phases.
-                    float health_limit = ((1 * (sm_max_health / 4)) * 2);
+                    float health_limit = ((sm_max_health / 4) * 2);
                     
                     if(m_mode == SGMode.Head2)
                     {
@@ -520,11 +520,11 @@ namespace Shmup.Game.Actors.Enemies
                 case SGMode.Hands2:
 
                     // Hands2 ends at 500, which is one quarter of max health.
-                    aggressive = (m_health <= ((1 * (sm_max_health / 4)) * 1)); // Making Enemy Scary Once Low
+                    aggressive = (m_health <= ((sm_max_health / 4) * 1)); // Making Enemy Scary Once Low
 
                     if (aggressive)
                     {
-                        Health = ((1 * (sm_max_health / 4)) * 1);
+                        Health = ((sm_max_health / 4) * 1);
                     }
 
                     // m_attack_step sets the order of moves in Hands2. At 0 hand 1 moves to x 156.
@@ -811,25 +811,25 @@ namespace Shmup.Game.Actors.Enemies
         {
             // Color channels are bytes, so the value would wrap past 0 or 255. The end-colour
             // check is what keeps it in range.
-            byte colour_change = m_body.CurrentAnimation.Tint.R;
+            byte shade = m_body.CurrentAnimation.Tint.R;
             Color end_colour = Color.White;
 
             if(m_mode == SGMode.Entering)
             {
-                colour_change += 1;
+                shade += 1;
             }
             else
             {
                 end_colour = Color.Black;
-                colour_change -= 1;
+                shade -= 1;
             }
 
             if(m_body.CurrentAnimation.Tint != end_colour)
             {
-                m_body.CurrentAnimation.SetColour(colour_change, colour_change, colour_change);
-                m_back.CurrentAnimation.SetColour(colour_change, colour_change, colour_change);
-                m_head.CurrentAnimation.SetColour(colour_change, colour_change, colour_change);
-                m_shoulders.CurrentAnimation.SetColour(colour_change, colour_change, colour_change);
+                m_body.CurrentAnimation.SetColour(shade, shade, shade);
+                m_back.CurrentAnimation.SetColour(shade, shade, shade);
+                m_head.CurrentAnimation.SetColour(shade, shade, shade);
+                m_shoulders.CurrentAnimation.SetColour(shade, shade, shade);
             }
         }
 

@@ -185,9 +185,6 @@ namespace Shmup.Game.Actors.Enemies
             m_game_pos.X += m_block_offset_x;
             m_game_pos.Y += m_block_offset_y;
 
-            Vector2 render_pos = m_game_pos;
-            render_pos.X -= m_block_offset_x;
-            render_pos.Y -= m_block_offset_y;
             CurrentAnimation.Play();
 
             m_hit_box.OffsetX = m_block_dim / 2;
