@@ -334,7 +334,7 @@ namespace Shmup
                             // Unlike the other fields, bool.Parse throws FormatException on
                             // anything other than "true" or "false" (case-insensitive), which
                             // aborts the whole load.
-                            m_show_welcomes = bool.Parse(Split[1].ToString());
+                            m_show_welcomes = bool.Parse(Split[1]);
 
                             Line = clean_string(stream.ReadLine());
                             Split = Line.Split('=');

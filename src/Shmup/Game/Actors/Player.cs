@@ -95,7 +95,7 @@ namespace Shmup.Game.Actors
 
         protected static int m_mask_count = 20;
 
-        protected Vector2 m_head_offset , m_head_offset_2;
+        protected Vector2 m_head_offset , m_fly_in_head_offset;
 
         protected Vector2 m_dust_offset;
 
@@ -160,8 +160,8 @@ namespace Shmup.Game.Actors
             m_head_offset.X = -12;
             m_head_offset.Y = -65;
 
-            m_head_offset_2.X = -38;
-            m_head_offset_2.Y = -83;
+            m_fly_in_head_offset.X = -38;
+            m_fly_in_head_offset.Y = -83;
             m_head = new GameObject("obj_Player_Head");
             m_head.CurrentAnimation.OnFinish = Animation.Finish.Repeat;
             m_head.CurrentAnimation.Play();
@@ -405,13 +405,13 @@ namespace Shmup.Game.Actors
                 // Returns the id of a touch inside that screen rectangle, or -1 when none, which
                 // is what the shooting test below checks.
                 m_shot_touch_id = Input.CheckForTouch(-180, -50, 480, 690, out touch);
-                int comunistTouchY = touch.Y;
+                int touchY = touch.Y;
 
                 // Sensitivity 0 means a factor of 1, which would leave the touch unchanged, so the
                 // scaling is skipped.
                 if (SaveLoadHelper.Sensitivity + 1 != 1)
                 {
-                    comunistTouchY = AdjustForSensitivity(comunistTouchY, SaveLoadHelper.Sensitivity + 1);
+                    touchY = AdjustForSensitivity(touchY, SaveLoadHelper.Sensitivity + 1);
                 }
 
                 // check for shooting input
@@ -434,7 +434,7 @@ namespace Shmup.Game.Actors
                         }
                     }
 
-                    HudManager.PressShoot(comunistTouchY);
+                    HudManager.PressShoot(touchY);
                 }
                 else
                 {
@@ -550,8 +550,7 @@ namespace Shmup.Game.Actors
             // becomes 480.
             int center = 320;
             float delta = ( TouchY - center );
-            TouchY = center + (int)( delta * Sensitivity );
-            return TouchY;
+            return center + (int)( delta * Sensitivity );
         }
 
         private void FireShot()
@@ -715,7 +714,7 @@ namespace Shmup.Game.Actors
 
                     // jetpacks in
                     this.m_speed.X = VariableSettings.ScrollSpeed * 12.6f;
-                    m_head.Location = this.Location + m_head_offset_2;
+                    m_head.Location = this.Location + m_fly_in_head_offset;
 
                     // slow down and finish the fly in
                     if ( X > VariableSettings.LeftEdge - 3000 &&
@@ -750,7 +749,7 @@ namespace Shmup.Game.Actors
                     else if (m_is_boosting && SaveLoadHelper.GameMode == 0)
                     {
                         // add to distance per frame
-                        int bonusScore = (int)((float)(this.ScreenPos.X - VariableSettings.LeftEdge) * 0.05f);
+                        int bonusScore = (int)((this.ScreenPos.X - VariableSettings.LeftEdge) * 0.05f);
                         ScoreKeeper.AddToScore(bonusScore);
                     }
                     else if ( SaveLoadHelper.GameMode != 0 )
@@ -904,7 +903,7 @@ namespace Shmup.Game.Actors
                 // reposition the head
                 if (m_is_flying_in)
                 {
-                    m_head.Location = m_game_pos + m_head_offset_2;
+                    m_head.Location = m_game_pos + m_fly_in_head_offset;
                 }
                 else
                 {
