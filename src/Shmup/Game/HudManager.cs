@@ -215,8 +215,6 @@ namespace Shmup.Game
 
             if (alert_txt == null)
             {
-                use_index = 0;
-
                 for (; use_index < m_score_alerts.Length; use_index++)
                 {
                     if (!m_score_alerts[use_index].Enabled)

@@ -85,13 +85,13 @@ namespace Shmup.Game
 
         protected void LoadProperties(XDocument Doc)
         {
-            XElement doc = Doc.Element("world");
+            XElement world = Doc.Element("world");
 
             // These attributes are required; a missing one makes .Value throw a
             // NullReferenceException.
-            m_name = doc.Attribute("name").Value;
-            m_song = doc.Attribute("song").Value;
-            m_id = short.Parse(doc.Attribute("id").Value);
+            m_name = world.Attribute("name").Value;
+            m_song = world.Attribute("song").Value;
+            m_id = short.Parse(world.Attribute("id").Value);
         }
 
         protected void LoadNode(XElement Node)
@@ -288,8 +288,8 @@ namespace Shmup.Game
             {
                 foreach (string sheet in m_loaded_sheets)
                 {
-                    string[] sub_sheet = sheet.Split('|');
-                    Engine.Lists.SpriteManager.UnloadSheet(sub_sheet[0], sub_sheet[1]);
+                    string[] split_sheet = sheet.Split('|');
+                    Engine.Lists.SpriteManager.UnloadSheet(split_sheet[0], split_sheet[1]);
                 }
                 m_loaded_sheets.Clear();
             }

@@ -69,8 +69,7 @@ namespace Shmup.Game.Objects
         protected GUI.Button m_level_pause;
         
         /// <summary>
-        /// Never read in this file. The medal and no-powerup bonuses add a literal 5000 each in
-        /// FinishLevel.
+        /// The bonus a medal adds in FinishLevel; the no-powerup bonus adds the same 5000.
         /// </summary>
         protected static int sm_medal_score = 5000;
         /// <summary>
@@ -363,8 +362,8 @@ namespace Shmup.Game.Objects
                 m_str_builder.Clear();
                 m_str_builder.Append("ico_Bar_");
                 m_str_builder.Append(i + 1);
-                GameObject un_bar = m_level_intro_ref.GetElement(m_str_builder.ToString());
-                m_bars[i] = un_bar;
+                GameObject bar = m_level_intro_ref.GetElement(m_str_builder.ToString());
+                m_bars[i] = bar;
             }
 
             CameraManager.SetActive("Player");
@@ -1200,7 +1199,7 @@ namespace Shmup.Game.Objects
                 SaveLoadHelper.UnlockLevelMedal(m_world_index, (short)m_level_id);
                 // Each medal or no-powerup result adds 5000, so both together give 10,000 on top
                 // of the bonus from play.
-                ScoreKeeper.Bonus += 5000;
+                ScoreKeeper.Bonus += sm_medal_score;
                 m_medal_bonus = true;
             }
 

@@ -371,20 +371,20 @@ namespace Shmup.Game.Objects
                     }
 
                     // Check To See If Player Has Picked Up A Coin
-                    int count1 = 0;
+                    int boost_count = 0;
                     // Only the first three coins count here; the other three are disabled in this
                     // step.
                     for (int i = 0; i < 3; i++)
                     {
-                        if (m_coins[i].Collected) count1++;
+                        if (m_coins[i].Collected) boost_count++;
                     }
 
-                    if (count1 != m_coins_collected)
+                    if (boost_count != m_coins_collected)
                     {
-                        m_tutorial_hint.SetValue("COLLECT " + ((3 - count1).ToString()) + " COINS TO CONTINUE");
+                        m_tutorial_hint.SetValue("COLLECT " + ((3 - boost_count).ToString()) + " COINS TO CONTINUE");
                         m_tutorial_hint.CurrentAnimation.Scale = 0.8f;
                     }
-                    m_coins_collected = count1;
+                    m_coins_collected = boost_count;
 
                     break;
                 case TutorialStep.End:

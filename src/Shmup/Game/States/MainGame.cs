@@ -113,7 +113,7 @@ namespace Shmup.Game.States
         }
 
         /// <summary>
-        /// Params is "level,difficulty". Null keeps both at 0. A string with no comma makes
+        /// Params is "world,level". Null keeps both at 0. A string with no comma makes
         /// param[1] throw, and unparseable parts become 0.
         /// </summary>
         public override int Init(string Params)
@@ -123,15 +123,15 @@ namespace Shmup.Game.States
             // Remove physics effects
             Physics.GameSpeed = 1f;
 
+            int current_world = 0;
             int current_level = 0;
-            int current_difficulty = 0;
 
             if (Params != null)
             {
                 string[] param = Params.Split(',');
 
-                int.TryParse(param[0], out current_level);
-                int.TryParse(param[1], out current_difficulty);
+                int.TryParse(param[0], out current_world);
+                int.TryParse(param[1], out current_level);
             }
 
             // Load must run first, or these GUIs are still null.
@@ -151,18 +151,18 @@ namespace Shmup.Game.States
             // Prepare HUD
             HudManager.Initialise();
 
-            // Level 3 is world select. Only difficulty 0 of it sets the flag passed to
-            // EffectsHandler.
-            bool continue_from_level = (current_level == 3 && current_difficulty == 0);
+            // Only world 3, level 0 sets the flag passed to EffectsHandler for the background
+            // effects.
+            bool background_effects = (current_world == 3 && current_level == 0);
 
             // Prepare the World
-            m_active_world.Initialise(current_level, current_difficulty);
+            m_active_world.Initialise(current_world, current_level);
 
             // Preload Effects
-            EffectsHandler.Initialise(continue_from_level);
+            EffectsHandler.Initialise(background_effects);
 
-            // Levels outside 0 to 3 keep the previous buffer colour.
-            switch (current_level)
+            // Worlds outside 0 to 3 keep the previous buffer colour.
+            switch (current_world)
             {
                 case 0: // Stone - Normal
                     Renderer.BufferColor = new Color(0, 0, 193);

@@ -586,11 +586,6 @@ namespace Shmup.Game.States
 
                             for (int i = 0; i < m_level_select_buttons.Length; i++)
                             {
-                                if (m_level_select_buttons[i].IsSelected )
-                                {
-                                    int world = SaveLoadHelper.CurrentWorld;
-                                }
-
                                 // Only the first tapped slot is acted on; a tap on a locked level
                                 // does nothing but still ends the scan.
                                 if (m_level_select_buttons[i].WasTapped)

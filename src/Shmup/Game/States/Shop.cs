@@ -867,7 +867,7 @@ namespace Shmup.Game.States
             else if (m_shop_transition == 2 && m_screen_transition == 0)
             {
                 // Holds the shutters closed for 5 steps before they open.
-                if ((m_current_transition_wait = m_current_transition_wait + 1) >= sm_shop_transition_wait)
+                if (++m_current_transition_wait >= sm_shop_transition_wait)
                 {
                     m_shop_transition = 3;
                     m_current_transition_wait = 0;
